@@ -1,0 +1,25 @@
+/*
+ * User control showing combined system batteries as a level graphic above a text section; it only
+ * loads its XAML and takes its data context from the parent.
+ */
+using Torritix.CommandPowerManager.GUI.ViewModels;
+using Torritix.CommandPowerManager.Pinvoke;
+using Torritix.CommandPowerManager.Service;
+using Torritix.CommandPowerManager.Service.Log;
+using Torritix.CommandPowerManager.Service.Messages;
+using Torritix.CommandPowerManager.Service.Parser;
+using System.Windows.Controls;
+
+namespace Torritix.CommandPowerManager.GUI.Views
+{
+    /// <summary>
+    /// Interaction logic for CombinedBatteriesView.xaml
+    /// </summary>
+    public partial class CombinedBatteriesView : UserControl
+    {
+        public CombinedBatteriesView()
+        {
+            InitializeComponent();
+        }
+    }
+}

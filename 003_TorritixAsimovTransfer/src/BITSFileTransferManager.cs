@@ -1,0 +1,197 @@
+namespace Torritix.Asimov.Transfer
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Threading.Tasks;
+    using SharpBits.Base;
+    using System.Diagnostics.CodeAnalysis;
+    using System.Timers;
+
+    [ExcludeFromCodeCoverage]
+    internal class BITSFileTransferManager : IFileTransferManager
+    {
+        private const int JOB_UPDATE_INTERVAL = 1000;
+        private const char JOB_NAME_SEPERATOR = '.';
+        private System.Timers.Timer _updateJobTimer;
+
+        private string _appID;  // application id for BITS should be unique by application
+        private List<IFileTransferOperation> _fileTransferOperations;
+        BitsManager _BITS;
+        public BITSFileTransferManager(string appID)
+        {
+            _appID = appID;
+            _fileTransferOperations = new List<IFileTransferOperation>();
+
+            _BITS = new BitsManager();
+            _BITS.OnInterfaceError += BITS_OnInterfaceError;
+            _BITS.OnJobAdded += BITS_OnJobAdded;
+            _BITS.OnJobModified += BITS_OnJobModified;
+            _BITS.OnJobRemoved += BITS_OnJobRemoved;
+            _BITS.OnJobTransferred += BITS_OnJobTransferred;
+            _BITS.OnJobError += BITS_OnJobError;
+        }
+
+        public bool Initialize()
+        {
+            ReloadAndCancelExistingBITSJobs();
+
+            _updateJobTimer = new Timer();
+            _updateJobTimer.Elapsed += UpdateJobTimerCallback;
+            _updateJobTimer.Interval = JOB_UPDATE_INTERVAL;
+            _updateJobTimer.Enabled = true;
+            return true;
+        }
+
+        public Task<IFileTransferOperation> CreateOperationAsync(Uri remoteUri, string localPathName, IProgress<IFileTransferOperation> progress)
+        {
+            return Task<IFileTransferOperation>.Factory.StartNew(() =>
+            {
+                try
+                {
+                    var transferOp = CreateBITSTransferOperation(remoteUri, localPathName);
+                    if (null != transferOp)
+                    {
+                        transferOp.Progress = progress;
+                        _fileTransferOperations.Insert(0, transferOp);
+                    }
+                    return transferOp;
+                }
+                catch (Exception)
+                {
+                    throw;
+                }
+            });
+        }
+
+        public Task<IReadOnlyList<ITransferOperation>> GetOperationListAsync()
+        {
+            var operationList = _fileTransferOperations.AsReadOnly();
+            return Task.FromResult<IReadOnlyList<ITransferOperation>>(operationList);
+        }
+
+        #region BITS notification callbacks
+
+        private void BITS_OnInterfaceError(object ender, BitsInterfaceNotificationEventArgs e)
+        {
+            SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
+        }
+
+        private void BITS_OnJobAdded(object ender, NotificationEventArgs e)
+        {
+            SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
+        }
+
+        private void BITS_OnJobModified(object ender, NotificationEventArgs e)
+        {
+            SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
+        }
+
+        private void BITS_OnJobRemoved(object ender, NotificationEventArgs e)
+        {
+            SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
+        }
+
+        private void BITS_OnJobTransferred(object ender, NotificationEventArgs e)
+        {
+            SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
+        }
+
+        private void BITS_OnJobError(object ender, ErrorNotificationEventArgs e)
+        {
+            var @operator = SelectTransferOperationByJob(e.Job);
+            if (null != @operator)
+            {
+                @operator.Exception = new TransferException(e.Error.Description, e.Error.ErrorCode);
+                @operator.UpdateTransferStatus();
+            }
+        }
+
+        #endregion
+
+        private BITSFileTransferOperation SelectTransferOperationByJob(BitsJob job)
+        {
+            var opt = _fileTransferOperations.FirstOrDefault(o => o.Guid == job.JobId);
+            if (null != opt)
+            {
+                return opt as BITSFileTransferOperation;
+            }
+            return null;
+        }
+
+        private BITSFileTransferOperation CreateBITSTransferOperation(Uri remoteUri, string localPathName)
+        {
+            var jobName = MakeBITSJobName(remoteUri.ToString());
+
+            var bitsJob = _BITS.CreateJob(jobName, JobType.Download);
+            if (null != bitsJob)
+            {
+                BITSFileTransferOperation op;
+                try
+                {
+                    bitsJob.AddFile(remoteUri.ToString(), localPathName);
+                    op = new BITSFileTransferOperation(bitsJob);
+                }
+                catch (Exception)
+                {
+                    bitsJob.Cancel();
+                    throw;
+                }
+                return op;
+            }
+            return null;
+        }
+
+        private void ReloadAndCancelExistingBITSJobs()
+        {
+            var jobs = _BITS.EnumJobs();
+            int eraseCount = 0;
+            foreach (var item in jobs)
+            {
+                try
+                {
+                    using (var bitsOp = new BITSFileTransferOperation(item.Value))
+                    {
+                        var jobName = MakeBITSJobName(bitsOp.RemoteUri.ToString());
+
+                        if (item.Value.DisplayName.Equals(jobName))
+                        {
+                            bitsOp.Cancel();
+
+                            eraseCount++;
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    item.Value.Cancel();
+                }
+            }
+        }
+
+        private string MakeBITSJobName(string url)
+        {
+            return Literals.ASIMOV_LITERAL + JOB_NAME_SEPERATOR + EncryptionUtils.MD5WithSalt(_appID + url);
+        }
+
+        private void UpdateJobTimerCallback(object sender, ElapsedEventArgs e)
+        {
+            foreach (var item in _fileTransferOperations)
+            {
+                var bitsOp = item as BITSFileTransferOperation;
+                if (null != bitsOp)
+                {
+                    bitsOp.UpdateTransferStatus();
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (var item in _fileTransferOperations)
+            {
+                item.Cancel();
+            }
+        }
+    }
+}

@@ -1,0 +1,110 @@
+namespace Torritix.Asimov.Transfer
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Net.NetworkInformation;
+    using System.Threading.Tasks;
+    using SharpBits.Base;
+    using System.Security.Principal;
+    using System.Diagnostics.CodeAnalysis;
+
+    [ExcludeFromCodeCoverage]
+    internal class FileTransferManager : IFileTransferManager
+    {
+        BITSFileTransferManager _bitsManagers;
+        WebRequestFileTransferManager _webRequestManager;
+        public FileTransferManager(string appID)
+        {
+            if (String.IsNullOrEmpty(appID))
+            {
+                throw new ArgumentException("Invalid argument.");
+            }
+            _bitsManagers = new BITSFileTransferManager(appID);
+            _bitsManagers.Initialize();
+            _webRequestManager = new WebRequestFileTransferManager(appID);
+
+        }
+
+        private bool CheckBeforeOperationCreation(Uri remoteUri, string localPathName)
+        {
+            try
+            {
+                if (null == remoteUri || String.IsNullOrEmpty(localPathName))
+                {
+                    return false;
+                }
+
+                var dir = Path.GetDirectoryName(localPathName);
+                if (!Directory.Exists(dir) && null != dir)
+                    Directory.CreateDirectory(dir);
+
+                var removableOpList = from ITransferOperation operation in GetOperationListAsync().Result
+                                      where operation is IFileTransferOperation && ((IFileTransferOperation)operation).LocalPathName == localPathName
+                                      select operation;
+
+                if (null != removableOpList && removableOpList.Count() > 0)
+                {
+                    // there's a same operation
+                    foreach (ITransferOperation item in removableOpList)
+                    {
+                        if (TransferOperationStatus.Transferring == item.TransferStatus || TransferOperationStatus.Waiting == item.TransferStatus)
+                        {
+                            // we don't allow to create same operation
+                            return false;
+                        }
+                    }
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public Task<IFileTransferOperation> CreateOperationAsync(Uri objRemoteUri, string strLocalPathName, IProgress<IFileTransferOperation> objProgress)
+        {
+            string localPathFullName = Path.GetFullPath(strLocalPathName);
+            if (!CheckBeforeOperationCreation(objRemoteUri, localPathFullName))
+            {
+                throw new ArgumentException("Invalid uri or local path name");
+            }
+            switch (ProtocolMapper.GetProtocolType(objRemoteUri))
+            {
+                case ProtocolMapper.ProtocolType.HTTP:
+                case ProtocolMapper.ProtocolType.HTTPS:
+                    return _bitsManagers.CreateOperationAsync(objRemoteUri, localPathFullName, objProgress);
+
+                case ProtocolMapper.ProtocolType.SMB:
+                case ProtocolMapper.ProtocolType.FTP:
+                    return _webRequestManager.CreateOperationAsync(objRemoteUri, localPathFullName, objProgress);
+
+                default:
+                    throw new NotImplementedException("Invalid schema");
+            }
+        }
+
+        public async Task<IReadOnlyList<ITransferOperation>> GetOperationListAsync()
+        {
+            var opList = new List<ITransferOperation>();
+            var list = await _bitsManagers.GetOperationListAsync();
+            opList.AddRange(list);
+            var list1 = await _webRequestManager.GetOperationListAsync();
+            opList.AddRange(list1);
+            return opList;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                _bitsManagers.Dispose();
+                _webRequestManager.Dispose();
+            }catch(Exception)
+            {
+            }
+        }
+    }
+}
