@@ -6,7 +6,7 @@ namespace Torritix.Asimov.Transfer
     using SharpBits.Base;
 
     [ExcludeFromCodeCoverage]
-    internal class BITSFileTransferOperation : IFileTransferOperation
+    internal class BITSFileTransferOperation : IFileTransferOperation, IDisposable
     {
         private const int NUMBER_OF_FILES_PER_JOB = 1;
 
