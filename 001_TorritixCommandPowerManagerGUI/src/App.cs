@@ -541,7 +541,7 @@ namespace Torritix.CommandPowerManager.GUI
         /// Unless pathFullSpec is set, the name is placed into the user-interface root format.
         /// defval is passed through to RegistryEx unchanged.
         /// </summary>
-        public static T ReadSetting<T>(string valuePath, T defval, bool pathFullSpec = false)
+        public static T ReadSetting<T>(string valuePath, T defval = default(T), bool pathFullSpec = false)
         {
             if (!pathFullSpec)
                 valuePath = string.Format(RegistryPath.UserInterface.ValueFromRootFormat, valuePath);

@@ -23,7 +23,7 @@ namespace Torritix.CommandPowerManager.GUI.Converters
 
                     if (healthState != null)
                     {
-                        if (healthType == BatteryManufacturerType.Torritix)
+                        if (healthType == BatteryManufacturerType.NonTorritixBattery)
                         {
                             resourceReference = "localValueNotAvailable";
                         }

@@ -120,7 +120,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
             _isEnabled = new Dictionary<AlertType, bool>();
             this.ErrorMessage = string.Empty;
 
-            foreach (AlertType alert in Enum.GetValues(typeof(AlertType)))
+            foreach (AlertType alert in Enum.GetValues(typeof(AlertType)).Cast<AlertType>().Distinct())
             {
                 if (alert != AlertType.NoAlert)
                 {

@@ -352,7 +352,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 
         private void UpdatePeakShiftState(object state = null)
         {
-            var psstate = PeakShiftState.OnAC;
+            var psstate = PeakShiftState.FeatureDisabled;
 
             if (MainProvider.IsFeatureSupported(PowerManagerFeatures.PeakShifting) && MainProvider.IsFeatureEnabled(PowerManagerFeatures.PeakShifting))
             {

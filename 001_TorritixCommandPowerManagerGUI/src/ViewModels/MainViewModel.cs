@@ -11,8 +11,6 @@ using Torritix.Clarity.MVVM;
 using Torritix.CommandPowerManager.GUI.Utility;
 using Torritix.CommandPowerManager.GUI.Views;
 using Torritix.CommandPowerManager.Objects;
-using Torritix.CommandPowerManager.Objects.Communications;
-using Torritix.CommandPowerManager.Shared;
 
 namespace Torritix.CommandPowerManager.GUI.ViewModels
 {

@@ -74,5 +74,13 @@ namespace Torritix.CommandPowerManager.GUI.Views
         {
             e.Handled = true;
         }
+
+        // Closing by the close box (no DialogResult yet) cancels like the Cancel button, so the
+        // preview ends and the battery extender lock is released.
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (DialogResult == null)
+                ((BatteryExtenderViewModel)DataContext).CancelChangesCommand.Execute(null);
+        }
     }
 }

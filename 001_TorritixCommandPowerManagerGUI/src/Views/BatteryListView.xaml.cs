@@ -4,8 +4,6 @@
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using Torritix.CommandPowerManager.Service.Messages;
-using Torritix.CommandPowerManager.Service.Parser;
 
 namespace Torritix.CommandPowerManager.GUI.Views
 {

@@ -5,8 +5,6 @@
  * next control.
  */
 using Torritix.CommandPowerManager.GUI.ViewModels;
-using Torritix.CommandPowerManager.Service.Log;
-using Torritix.CommandPowerManager.Service.Messages;
 using System;
 using System.Text.RegularExpressions;
 using System.Timers;

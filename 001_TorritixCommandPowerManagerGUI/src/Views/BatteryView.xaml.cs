@@ -6,11 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Torritix.CommandPowerManager.GUI.ViewModels;
-using Torritix.CommandPowerManager.Service.Log;
-using Torritix.CommandPowerManager.Service.Messages;
 using System.Windows.Media.Animation;
-using Torritix.CommandPowerManager.Service;
-using Torritix.CommandPowerManager.Pinvoke;
 
 namespace Torritix.CommandPowerManager.GUI.Views
 {

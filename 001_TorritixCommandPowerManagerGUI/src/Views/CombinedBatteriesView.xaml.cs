@@ -3,11 +3,6 @@
  * loads its XAML and takes its data context from the parent.
  */
 using Torritix.CommandPowerManager.GUI.ViewModels;
-using Torritix.CommandPowerManager.Pinvoke;
-using Torritix.CommandPowerManager.Service;
-using Torritix.CommandPowerManager.Service.Log;
-using Torritix.CommandPowerManager.Service.Messages;
-using Torritix.CommandPowerManager.Service.Parser;
 using System.Windows.Controls;
 
 namespace Torritix.CommandPowerManager.GUI.Views

@@ -4,8 +4,6 @@
  * typed text must parse as an integer, and Enter cleans whitespace and advances focus.
  */
 using Torritix.CommandPowerManager.GUI.ViewModels;
-using Torritix.CommandPowerManager.Service.Log;
-using Torritix.CommandPowerManager.Service.Messages;
 using System;
 using System.Text.RegularExpressions;
 using System.Windows;
