@@ -92,8 +92,7 @@ namespace Torritix.CommandPowerManager.Objects
         FeatureDisabled,
         APEnabled,
         OffPeakModeEnabled,
-        FastChargeModeEnabled,
-        OnAC
+        FastChargeModeEnabled
     }
 
     [Flags]

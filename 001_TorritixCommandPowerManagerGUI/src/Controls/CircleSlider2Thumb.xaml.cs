@@ -173,7 +173,7 @@ namespace Torritix.CommandPowerManager.GUI.Controls
             LineSegment line = new LineSegment(pos1, false);
             // The radius of 100 matches the start point (100,100), so the wedge edge and the arc
             // describe one circle 200 units across in root coordinates.
-            ArcSegment arc1 = new ArcSegment(pos2, new Size(100, 100), 0, true, SweepDirection.Clockwise, false);
+            ArcSegment arc1 = new ArcSegment(pos2, new Size(100, 100), 0, ((Thumb2Rotation - Thumb1Rotation) % 360 + 360) % 360 > 180, SweepDirection.Clockwise, false);
 
             PathFigure figure = new PathFigure();
             figure.StartPoint = new Point(100, 100);
