@@ -4,6 +4,7 @@
  * the adapter is plugged in; the system level is the mean of the present batteries. The charge
  * mode may be changed only on a maker's battery that is not a warranty battery, not locked by
  * policy and not under advanced charge; the custom mode keeps start and stop within its limits.
+ * A warranty battery reports the Warranty mode, any other the Advanced mode while advanced charge is on.
  */
 using System;
 using System.Collections.Generic;
@@ -167,7 +168,14 @@ namespace Torritix.CommandPowerManager.Objects
 
         public BatteryChargeModeOption ChargeMode
         {
-            get { return Option(Device.GetEnum<BatteryChargeMode>(_key + "ChargeMode")); }
+            get
+            {
+                if (Type == BatteryType.ThreeYearWarranty)
+                    return Option(BatteryChargeMode.Warranty);
+                if (Device.GetBool("AdvancedCharge.Active"))
+                    return Option(BatteryChargeMode.Advanced);
+                return Option(Device.GetEnum<BatteryChargeMode>(_key + "ChargeMode"));
+            }
         }
 
         public List<BatteryChargeModeOption> ChargeModeOptions

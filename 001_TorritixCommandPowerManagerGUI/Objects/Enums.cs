@@ -92,7 +92,8 @@ namespace Torritix.CommandPowerManager.Objects
         FeatureDisabled,
         APEnabled,
         OffPeakModeEnabled,
-        FastChargeModeEnabled
+        FastChargeModeEnabled,
+        OnAC = APEnabled
     }
 
     [Flags]

@@ -13,7 +13,7 @@ namespace Torritix.CommandPowerManager.Objects
     public sealed class ServiceUpdateProvider
     {
         private const string APP_ID = "Torritix.CommandPowerManager";
-        private static readonly Version MinimumServiceVersion = new Version(2, 0);
+        private static readonly Version MinimumServiceVersion = new Version(1, 0);
         private static readonly string InstallerPath = Path.Combine(Path.GetTempPath(), "TorritixPowerManagerServiceSetup.exe");
 
         private ServiceUpdateProvider()

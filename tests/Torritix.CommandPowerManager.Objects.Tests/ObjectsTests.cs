@@ -87,6 +87,14 @@ namespace Torritix.CommandPowerManager.Objects.Tests
             Assert.Equal(BatteryChargeModeModifyFlag.PolicyLocked, battery.ChargeModeModifyState);
             Assert.Throws<InvalidOperationException>(() => battery.SaveBatteryChargeMode(battery.ChargeModeOptions[0], true));
             Set("ChargeMode.PolicyLocked", "false");
+
+            Set("AdvancedCharge.Active", "true");
+            Assert.Equal(BatteryChargeMode.Advanced, battery.ChargeMode.Value);
+            Set("Battery1.Type", "ThreeYearWarranty");
+            Assert.Equal(BatteryChargeMode.Warranty, battery.ChargeMode.Value);
+            Set("Battery1.Type", "Standard");
+            Set("AdvancedCharge.Active", "false");
+            Assert.Equal(BatteryChargeMode.Custom, battery.ChargeMode.Value);
         }
 
         [Fact]
@@ -236,9 +244,9 @@ namespace Torritix.CommandPowerManager.Objects.Tests
         [Fact]
         public void ServiceVersionIsCheckedAgainstTheClientsMinimum()
         {
-            Set("Service.Version", "1.9.5");
+            Set("Service.Version", "0.9.5");
             Assert.False(ServiceUpdateProvider.Instance.CheckServiceVersion());
-            Set("Service.Version", "2.0.0");
+            Set("Service.Version", "1.0.0");
             Assert.True(ServiceUpdateProvider.Instance.CheckServiceVersion());
         }
 

@@ -352,7 +352,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 
         private void UpdatePeakShiftState(object state = null)
         {
-            var psstate = PeakShiftState.FeatureDisabled;
+            var psstate = PeakShiftState.OnAC;
 
             if (MainProvider.IsFeatureSupported(PowerManagerFeatures.PeakShifting) && MainProvider.IsFeatureEnabled(PowerManagerFeatures.PeakShifting))
             {
