@@ -56,7 +56,7 @@ namespace Torritix.Asimov.Transfer
 
             //Append temp file name with appID to avoid file name conflict when multiple clients access to same folder
             FileInfo fi = new FileInfo(LocalPathName);
-            string bytesFileName = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(fi.Name + appID));
+            string bytesFileName = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(fi.Name + appID)).Replace('/', '_');
             _localTempPath = Path.Combine(fi.DirectoryName, bytesFileName);
 
             this.TransferStatus = TransferOperationStatus.Waiting;

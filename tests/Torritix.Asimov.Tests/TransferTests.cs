@@ -122,6 +122,8 @@ namespace Torritix.Asimov.Tests
             var served = Directory.CreateDirectory(Path.Combine(_dir, "served")).FullName;
             File.WriteAllBytes(Path.Combine(served, "data"), Data);
             await AssertDownloaded(new Uri(Path.Combine(served, "data")).AbsoluteUri);
+            // the Base64 temp name of "копия" + app id "tests" holds a '/'
+            Assert.Equal(TransferOperationStatus.Completed, (await Download(new Uri(Path.Combine(served, "data")).AbsoluteUri, "копия")).TransferStatus);
             Assert.Equal(TransferOperationStatus.Failed, (await Download(new Uri(Path.Combine(served, "none")).AbsoluteUri, "none")).TransferStatus);
 
             // pyftpdlib refuses SIZE in ASCII mode, which FtpWebRequest sends before any TYPE; answer it as most servers do.
