@@ -148,6 +148,8 @@ namespace Torritix.Asimov.Transfer
             int eraseCount = 0;
             foreach (var item in jobs)
             {
+                if (!item.Value.DisplayName.StartsWith(Literals.ASIMOV_LITERAL + JOB_NAME_SEPERATOR))
+                    continue;   // another program's job
                 try
                 {
                     using (var bitsOp = new BITSFileTransferOperation(item.Value))

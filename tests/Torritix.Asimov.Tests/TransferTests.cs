@@ -12,6 +12,7 @@ namespace Torritix.Asimov.Tests
     using System.Text;
     using System.Threading;
     using System.Threading.Tasks;
+    using SharpBits.Base;
     using Torritix.Asimov.Transfer;
     using Xunit;
 
@@ -168,6 +169,10 @@ namespace Torritix.Asimov.Tests
             Assert.Same(_manager, FileTransferManagerFactory.GetTransferManager("tests"));
             Assert.ThrowsAny<ArgumentException>(() => FileTransferManagerFactory.GetTransferManager(""));
             await Assert.ThrowsAsync<NotImplementedException>(() => _manager.CreateOperationAsync(new Uri("gopher://127.0.0.1/x"), Path.Combine(_dir, "x"), null));
+            var foreign = new BitsManager().CreateJob("other app", JobType.Download); // another program's job, no files yet
+            FileTransferManagerFactory.GetTransferManager("foreign");
+            Assert.Equal(JobState.Suspended, foreign.State);
+            foreign.Cancel();
         }
 
         [Fact]
