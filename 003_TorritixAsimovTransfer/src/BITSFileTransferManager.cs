@@ -194,6 +194,8 @@ namespace Torritix.Asimov.Transfer
             {
                 item.Cancel();
             }
+            _updateJobTimer?.Dispose();
+            _BITS.Dispose();
         }
     }
 }

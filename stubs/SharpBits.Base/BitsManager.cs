@@ -5,7 +5,7 @@
  * Suspended -> Queued -> Connecting -> Transferring -> Transferred, and Complete() puts the
  * file at its local name (Acknowledged). An HTTP or network failure puts the job in Error and
  * raises OnJobError with the HTTP status code as ErrorCode. EnumJobs() lists the jobs this
- * process created and has not yet completed or cancelled.
+ * process created and has not yet completed or cancelled. Dispose() ends the manager's notifications.
  */
 namespace SharpBits.Base
 {
@@ -81,14 +81,14 @@ namespace SharpBits.Base
     {
     }
 
-    public class BitsManager
+    public class BitsManager : IDisposable
     {
         private static readonly Dictionary<Guid, BitsJob> _jobs = new Dictionary<Guid, BitsJob>();
 
-#pragma warning disable 67 // raised by the real service for causes this stand-in does not have
+#pragma warning disable 67, 414 // raised by the real service for causes this stand-in does not have
         public event EventHandler<BitsInterfaceNotificationEventArgs> OnInterfaceError;
         public event EventHandler<NotificationEventArgs> OnJobRemoved;
-#pragma warning restore 67
+#pragma warning restore 67, 414
         public event EventHandler<NotificationEventArgs> OnJobAdded;
         public event EventHandler<NotificationEventArgs> OnJobModified;
         public event EventHandler<NotificationEventArgs> OnJobTransferred;
@@ -111,6 +111,17 @@ namespace SharpBits.Base
             {
                 return new Dictionary<Guid, BitsJob>(_jobs);
             }
+        }
+
+        public void Dispose()
+        {
+            // The real API releases its interface here, and with it the notifications.
+            OnInterfaceError = null;
+            OnJobRemoved = null;
+            OnJobAdded = null;
+            OnJobModified = null;
+            OnJobTransferred = null;
+            OnJobError = null;
         }
 
         internal static void Forget(BitsJob job)
