@@ -156,7 +156,7 @@ namespace Torritix.Asimov.Execution
             _process.StartInfo.Arguments = Arguments;
             _process.StartInfo.WorkingDirectory = WorkingDirectory;
 
-            if (HideWindow)
+            if (HideWindow && !RunAsAdmin)
             {
                 _process.StartInfo.CreateNoWindow = true;
                 _process.StartInfo.UseShellExecute = false;
@@ -168,7 +168,7 @@ namespace Torritix.Asimov.Execution
             else
             {
                 _process.StartInfo.UseShellExecute = true;
-                _process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+                _process.StartInfo.WindowStyle = HideWindow ? ProcessWindowStyle.Hidden : ProcessWindowStyle.Normal;
             }
 
             if (RunAsAdmin)
@@ -215,7 +215,7 @@ namespace Torritix.Asimov.Execution
         {
             try
             {
-                if (HideWindow)
+                if (_process.StartInfo.RedirectStandardOutput)
                 {
                     _process.BeginOutputReadLine();
                     _process.BeginErrorReadLine();
@@ -245,7 +245,7 @@ namespace Torritix.Asimov.Execution
 
             try
             {
-                if (HideWindow)
+                if (_process.StartInfo.RedirectStandardOutput)
                 {
                     _process.CancelOutputRead();
                     _process.CancelErrorRead();
