@@ -204,7 +204,7 @@ namespace Torritix.Asimov.Execution
             }
             catch (Exception e)
             {
-                Status = ExecutionStatus.Failed;
+                Status = (e as Win32Exception)?.NativeErrorCode == ERROR_CANCELLED ? ExecutionStatus.Canceled : ExecutionStatus.Failed;
                 Debug.Print("EXEC-OP-04: " + e.Message);
                 Exception = e;
                 return ExecutionStatus.Failed;
