@@ -53,7 +53,8 @@ namespace Torritix.Asimov.Transfer
                     if (null != transferOp)
                     {
                         transferOp.Progress = progress;
-                        _fileTransferOperations.Insert(0, transferOp);
+                        lock (_fileTransferOperations)
+                            _fileTransferOperations.Insert(0, transferOp);
                     }
                     return transferOp;
                 }
@@ -111,7 +112,9 @@ namespace Torritix.Asimov.Transfer
 
         private BITSFileTransferOperation SelectTransferOperationByJob(BitsJob job)
         {
-            var opt = _fileTransferOperations.FirstOrDefault(o => o.Guid == job.JobId);
+            IFileTransferOperation opt;
+            lock (_fileTransferOperations)
+                opt = _fileTransferOperations.FirstOrDefault(o => o.Guid == job.JobId);
             if (null != opt)
             {
                 return opt as BITSFileTransferOperation;
@@ -178,7 +181,10 @@ namespace Torritix.Asimov.Transfer
 
         private void UpdateJobTimerCallback(object sender, ElapsedEventArgs e)
         {
-            foreach (var item in _fileTransferOperations)
+            IFileTransferOperation[] operations;
+            lock (_fileTransferOperations)
+                operations = _fileTransferOperations.ToArray();
+            foreach (var item in operations)
             {
                 var bitsOp = item as BITSFileTransferOperation;
                 if (null != bitsOp)
