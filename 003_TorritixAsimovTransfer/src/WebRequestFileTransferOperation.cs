@@ -265,6 +265,7 @@ namespace Torritix.Asimov.Transfer
                     }
 
                     int readLength = 0;
+                    using (remoteStream)
                     using (var fs = File.Open(_localTempPath, mode))
                     {
                         Byte[] buffer = new byte[STREAM_READ_BUFFER_SIZE];
