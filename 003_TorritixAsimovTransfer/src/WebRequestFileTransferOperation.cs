@@ -387,6 +387,7 @@ namespace Torritix.Asimov.Transfer
                     catch (Exception ex)
                     {
                         ReportTransferStatusFailed("Failed to start download operation", " WEB-FTO-04", ex);
+                        return;
                     }
 
                     _request = CreateRequest();
