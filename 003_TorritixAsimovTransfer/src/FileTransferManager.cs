@@ -58,9 +58,9 @@ namespace Torritix.Asimov.Transfer
                 }
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return false;
+                throw new ArgumentException("Invalid uri or local path name", ex);
             }
         }
 
