@@ -584,7 +584,7 @@ namespace Torritix.CommandPowerManager.GUI
             {
                 Logger.TryWriteLog(appErrorType == AppErrorType.Error ? "localApplicationActionError" : "localFatalApplicationError", error, appLocation);
                 // detailed output during debugging with duplicated info from Log Viewer
-                ShowWindowAlertText(string.Format("{0} at {1}:\n {2}", error.GetType(), appLocation, error.Message), MessageBoxImage.Warning);
+                ShowWindowAlertText(string.Format("{0} at {1}:\n {2}", error?.GetType(), appLocation, error?.Message), MessageBoxImage.Warning);
                 return;
             }
             else

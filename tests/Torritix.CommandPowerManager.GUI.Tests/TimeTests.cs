@@ -34,6 +34,8 @@ namespace Torritix.CommandPowerManager.GUI.Tests
             // Spans stay under 12 hours: Mono's Vector.AngleBetween is unsigned, WPF's is signed.
             Assert.Equal(TimeSpan.FromHours(4), Time.Difference(ten, two));
             Assert.Equal(TimeSpan.FromHours(3), Time.Difference(DateTime.Today.AddHours(8), DateTime.Today.AddHours(11)));
+            // Whole quarter hours apart, though round-off leaves the angle just short of 15°.
+            Assert.Equal(TimeSpan.FromHours(1), Time.Difference(DateTime.Today, DateTime.Today.AddHours(1)));
             Assert.Equal(DateTime.Today, Time.MidPoint(ten, two));
             Assert.Equal(DateTime.Today.AddHours(2), Time.MidPoint(DateTime.Today.AddHours(23), DateTime.Today.AddHours(5)));
         }

@@ -219,15 +219,15 @@ namespace Torritix.CommandPowerManager.GUI.Controls
             double angle = Vector.AngleBetween(_startVector, newPos);
 
             // Rounding moves the rotation in whole degrees. A positive sweep wraps with modulo, so
-            // start 350 plus 20 gives 10. A negative sweep adds 360, so start 10 minus 30 gives
-            // 340.
+            // start 350 plus 20 gives 10. A negative sweep adds 360 and wraps the same way, so
+            // start 10 minus 30 gives 340 and start 200 minus 10 gives 190.
             if (angle >= 0)
             {
                 Thumb1Rotation = (_initialAngle + Math.Round(angle,0)) % 360;
             }
             else
             {
-                Thumb1Rotation = _initialAngle + Math.Round(angle,0) + 360;
+                Thumb1Rotation = (_initialAngle + Math.Round(angle,0) + 360) % 360;
             }
         }
 
@@ -270,7 +270,7 @@ namespace Torritix.CommandPowerManager.GUI.Controls
             }
             else
             {
-                Thumb2Rotation = _initialAngle + Math.Round(angle, 0) + 360;
+                Thumb2Rotation = (_initialAngle + Math.Round(angle, 0) + 360) % 360;
             }
         }
     }

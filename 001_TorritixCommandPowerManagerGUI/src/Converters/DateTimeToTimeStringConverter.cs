@@ -2,12 +2,13 @@
  * Formats a DateTime as a short time string, and parses typed time text back into a DateTime on
  * the current local day, rounded to the nearest quarter hour. ConvertBack first tries the
  * culture's exact short time pattern. If that fails, it falls back to a lenient hand parse that
- * accepts a bare hour, hour and minute with loose spacing, and AM/PM designators. On any
- * exception, the method returns whatever result holds at that point: DateTime.MinValue if parsing
- * failed, or the unrounded time if rounding failed.
+ * accepts a bare hour, hour and minute with loose spacing, and AM/PM designators. Text that cannot
+ * be parsed gives DependencyProperty.UnsetValue, so the bound source keeps its time; if rounding
+ * fails, the unrounded time is returned.
  */
 using System;
 using System.Linq;
+using System.Windows;
 using System.Windows.Data;
 using System.Windows.Controls;
 using Torritix.CommandPowerManager.GUI.Utility;
@@ -41,7 +42,7 @@ namespace Torritix.CommandPowerManager.GUI.Converters
             {
                 bool isValid = false;
                 // A null value makes Trim throw before any parse, so the catch returns
-                // DateTime.MinValue.
+                // DependencyProperty.UnsetValue.
                 string timeString = (string)value;
 
                 // Test if string is a valid format from the picker.
@@ -54,6 +55,7 @@ namespace Torritix.CommandPowerManager.GUI.Converters
                     int hour = 0;
                     int minute = 0;
                     bool isPm = false;
+                    bool isAm = false;
 
                     // Without a time separator, the whole text must parse as an integer hour, so
                     // "9" gives 09:00. Any other character, such as a designator, makes
@@ -64,11 +66,15 @@ namespace Torritix.CommandPowerManager.GUI.Converters
                     }
                     else
                     {
-                        // The PM test ignores case. AM needs no flag because AM hours are used as
-                        // typed.
+                        // The PM and AM tests ignore case. AM only matters for 12 AM, which is
+                        // hour 0.
                         if (timeString.ToUpper().Contains(culture.DateTimeFormat.PMDesignator.ToUpper()))
                         {
                             isPm = true;
+                        }
+                        else if (timeString.ToUpper().Contains(culture.DateTimeFormat.AMDesignator.ToUpper()))
+                        {
+                            isAm = true;
                         }
 
                         // Remove any AM/PM suffixes
@@ -100,8 +106,12 @@ namespace Torritix.CommandPowerManager.GUI.Converters
                         }
                     }
                     // PM adds 12 only to hours below 12, so 12 PM stays 12:00 and 7 PM becomes
-                    // 19:00. An hour or minute out of range makes the constructor throw, and the
-                    // catch returns DateTime.MinValue.
+                    // 19:00, while 12 AM becomes 00:00. An hour or minute out of range makes the
+                    // constructor throw, and the catch returns DependencyProperty.UnsetValue.
+                    if (isAm && hour == 12)
+                    {
+                        hour = 0;
+                    }
                     if (isPm && hour < 12)
                     {
                         result = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, hour + 12, minute, 0, 0, DateTimeKind.Local);
@@ -144,6 +154,11 @@ namespace Torritix.CommandPowerManager.GUI.Converters
             }
             catch (Exception)
             {
+                // Parsing failed, so no time is written back.
+                if (result == DateTime.MinValue)
+                {
+                    return DependencyProperty.UnsetValue;
+                }
             }
             return result;
         }

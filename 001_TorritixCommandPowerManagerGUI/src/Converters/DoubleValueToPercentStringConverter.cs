@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Data;
 
 namespace Torritix.CommandPowerManager.GUI.Converters
@@ -39,6 +40,8 @@ namespace Torritix.CommandPowerManager.GUI.Converters
             }
             catch (Exception ex)
             {
+                // text that is not a number is not written back
+                return DependencyProperty.UnsetValue;
             }
 
             return result;

@@ -1,10 +1,11 @@
 /*
  * Converts a count of minutes since midnight to a short time string and back, for two-way binding
- * of a time field. Both directions swallow every exception and return a neutral value: an empty
- * string or zero minutes.
+ * of a time field. Convert swallows every exception and returns an empty string; ConvertBack returns
+ * DependencyProperty.UnsetValue for text it cannot parse, so the bound source keeps its value.
  */
 using System;
 using System.Linq;
+using System.Windows;
 using System.Windows.Data;
 using System.Windows.Controls;
 
@@ -49,13 +50,14 @@ namespace Torritix.CommandPowerManager.GUI.Converters
                 {
                     // Only hour and minute are kept, so "11:45" gives 11*60+45 = 705 and any
                     // seconds are dropped. Text that DateTime.Parse rejects ends in the catch and
-                    // yields 0.
+                    // yields DependencyProperty.UnsetValue.
                     DateTime modifiedDate = DateTime.Parse(timeString);
                     minutes = modifiedDate.Hour * 60 + modifiedDate.Minute;
                 }
             }
             catch (Exception)
             {
+                return DependencyProperty.UnsetValue;
             }
             return minutes;
         }

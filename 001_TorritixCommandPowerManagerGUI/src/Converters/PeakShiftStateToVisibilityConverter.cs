@@ -37,7 +37,7 @@ namespace Torritix.CommandPowerManager.GUI.Converters
 
             }
 
-            return false;
+            return this.StateFalseVisibility;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

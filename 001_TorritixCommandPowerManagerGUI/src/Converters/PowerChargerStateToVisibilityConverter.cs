@@ -84,7 +84,7 @@ namespace Torritix.CommandPowerManager.GUI.Converters
 
             }
             
-            return false;
+            return StateFalseVisibility;
         }
 
 

@@ -190,7 +190,7 @@ namespace Torritix.CommandPowerManager.GUI.Toast
         private static string ToastFormat(string strFormat, Dictionary<string, object> objArgsDict)
         {
             var argRegex = new Regex(@"\$\{(?<ArgName>\w+?)\}", RegexOptions.Compiled);
-            return argRegex.Replace(strFormat, match => objArgsDict?[match.Groups["ArgName"].Value]?.ToString() ?? "null");
+            return argRegex.Replace(strFormat, match => System.Security.SecurityElement.Escape(objArgsDict?[match.Groups["ArgName"].Value]?.ToString()) ?? "null");
         }
     }
 }

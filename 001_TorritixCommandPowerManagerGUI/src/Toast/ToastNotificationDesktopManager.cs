@@ -40,7 +40,7 @@ namespace Torritix.CommandPowerManager.GUI.Toast
 		private static bool IsRunningAsUWP
 		{
             get {
-				if (Environment.OSVersion.Version.CompareTo(VerWin7) <= 0) return false;
+				if (new Version(Environment.OSVersion.Version.Major, Environment.OSVersion.Version.Minor).CompareTo(VerWin7) <= 0) return false;
 
                int length = 0;
 			    StringBuilder sb = new StringBuilder(0);
@@ -96,9 +96,11 @@ namespace Torritix.CommandPowerManager.GUI.Toast
         {
             // We register the EXE to start up when the notification is activated
             string regString = String.Format("SOFTWARE\\Classes\\CLSID\\{{{0}}}\\LocalServer32", typeof(T).GUID);
-            var key = Registry.CurrentUser.CreateSubKey(regString);
-            // Include a flag so we know this process was spawned to fulfill toast activation
-            key.SetValue(null, '"' + exePath + '"' + " " + TOAST_ACTIVATED_LAUNCH_ARG);
+            using (var key = Registry.CurrentUser.CreateSubKey(regString))
+            {
+                // Include a flag so we know this process was spawned to fulfill toast activation
+                key.SetValue(null, '"' + exePath + '"' + " " + TOAST_ACTIVATED_LAUNCH_ARG);
+            }
         }
 
         static void RegisterActivator<T>() where T : ToastNotificationActivator

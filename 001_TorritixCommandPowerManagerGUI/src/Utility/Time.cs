@@ -88,7 +88,9 @@ namespace Torritix.CommandPowerManager.GUI.Utility
             if (angle < 0)
                 angle = angle + 360;
 
-            var newTime = TimeFromAngle(angle);
+            // The whole-degree angles and the trig round-off can leave the span just short of a
+            // quarter hour, so it is snapped to the nearest quarter hour (3.75°) before truncating.
+            var newTime = TimeFromAngle(Math.Round(angle / 3.75) * 3.75);
 
             return new TimeSpan(newTime.Hour, newTime.Minute, 0);
         }

@@ -473,7 +473,9 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
             // acts only on IsActive.
             _loading = false;
 
-            RefreshDayOptions();
+            // Without a first successful load there are no day settings to offer.
+            if (Sunday != null)
+                RefreshDayOptions();
         }
 
         private void RefreshDayOptions()

@@ -131,6 +131,9 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                     }
                     catch (Exception e)
                     {
+                        // an alert that cannot be read shows as off and read-only
+                        _values[alert] = false;
+                        _isEnabled[alert] = false;
                         App.ProcessError(AppErrorType.Error, e, "GUI-AVM1", true);
                     }
                 }
@@ -138,10 +141,10 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 
             //Reading registry if there is one.
             this.ExpandGroupAdapter = App.ReadSetting<bool>(SETTING_EXPAND_ADAPTER, true);
-            this.ExpandGroupBattery = App.ReadSetting<bool>(SETTING_EXPAND_BATTERY);
-            this.ExpandGroupDockingStation = App.ReadSetting<bool>(SETTING_EXPAND_DOCKINGSTATION);
-            this.ExpandGroupThermal = App.ReadSetting<bool>(SETTING_EXPAND_THERMAL);
-            this.ExpandGroupOther = App.ReadSetting<bool>(SETTING_EXPAND_OTHER);
+            this.ExpandGroupBattery = App.ReadSetting<bool>(SETTING_EXPAND_BATTERY, true);
+            this.ExpandGroupDockingStation = App.ReadSetting<bool>(SETTING_EXPAND_DOCKINGSTATION, true);
+            this.ExpandGroupThermal = App.ReadSetting<bool>(SETTING_EXPAND_THERMAL, true);
+            this.ExpandGroupOther = App.ReadSetting<bool>(SETTING_EXPAND_OTHER, true);
         }
 
         #endregion

@@ -209,7 +209,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                 //
                 if (InRestoreDefaultsPressed)
                 {
-                    if (value != _userValue && _hasUserValueBeenChangedPreviously)
+                    if (value != _userValue || !_hasUserValueBeenChangedPreviously)
                     {
                         // In this case we will always consider new value because we are trying to set system to new default values regardless
                         // Also if a previous change was made and now we are trying to reset the system to the factory default, we should always apply it

@@ -370,7 +370,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 
 		private void RefreshBatteryExtenderInfo(object state)
 		{
-			if (_provider.IsActive != _isActive) {
+			if (_provider != null && _provider.IsActive != _isActive) {
 				if (!AcquireIsWorkingFlagAndMutex(BATTERY_EXTENDER_INFO_REFRESH_INTERVAL_MUTEX_WAIT))
 					return;
 				LoadBatteryExtenderInformation();
@@ -635,7 +635,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 
 		private void StartPowerStatusWatch()
 		{
-			if (!_watchingPowerStatus) {
+			if (!_watchingPowerStatus && _provider != null) {
 				_provider.OnPowerStatusChanged += OnPowerStatusChangedHandler;
 				_provider.StartPowerStatusWatch(true);
 				_watchingPowerStatus = true;

@@ -427,23 +427,30 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                 }
                 bool isCharging = false;
 
-                if (Batteries.Count > 0)
+                try
                 {
-                    foreach (var battery in Batteries)
+                    if (Batteries.Count > 0)
                     {
-                        if (battery.Health != BatteryHealthState.NotAvailable)
+                        foreach (var battery in Batteries)
                         {
-                            if (battery.UpdateChargeValues(_provider.IsSystemPluggedIn))
+                            if (battery.Health != BatteryHealthState.NotAvailable)
                             {
-                                this.RaisePropertyChanged(string.Format("Battery{0}", battery.Id));
+                                if (battery.UpdateChargeValues(_provider.IsSystemPluggedIn))
+                                {
+                                    this.RaisePropertyChanged(string.Format("Battery{0}", battery.Id));
+                                }
+                                if (!isCharging && battery.IsCharging)
+                                    isCharging = true;
                             }
-                            if (!isCharging && battery.IsCharging)
-                                isCharging = true;
                         }
                     }
+                    else
+                        isCharging = _provider.IsSystemCharging;
                 }
-                else
-                    isCharging = _provider.IsSystemCharging;
+                catch (Exception e)
+                {
+                    App.ProcessError(AppErrorType.Error, e, "GUI-BIMV8");
+                }
 
 
                 IsSystemCharging = isCharging;
@@ -658,6 +665,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 
             _timerBatteryInfoUpdate.Dispose();
             _timerPowerStateRefresh.Dispose();
+            _timerPeakShiftStateRefresh.Dispose();
 
             _provider.Dispose();
             _provider = null;
@@ -684,7 +692,10 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                 switch (e.Mode)
                 {
                     case PowerModes.StatusChange:
-                        KeepBatteryHealthState();
+                        lock (_batterylock)
+                        {
+                            KeepBatteryHealthState();
+                        }
                         UpdateSystemPowerState();
                         break;
 

@@ -633,7 +633,15 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
             this.WorkingChargeMode = ChargeMode;
             if(CustomChargeModeValue != null)
                 {
-                this.WorkingCustomChargeModeValue = CustomChargeModeValue;
+                // a copy, so edits that are cancelled leave the saved values alone
+                this.WorkingCustomChargeModeValue = new CustomChargeModeParameters()
+                    {
+                    DeadBand = CustomChargeModeValue.DeadBand,
+                    MinValue = CustomChargeModeValue.MinValue,
+                    MaxValue = CustomChargeModeValue.MaxValue,
+                    Start = CustomChargeModeValue.Start,
+                    Stop = CustomChargeModeValue.Stop
+                    };
                 }
             }
 

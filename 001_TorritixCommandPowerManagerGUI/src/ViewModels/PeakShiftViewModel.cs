@@ -606,7 +606,9 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
             }
 
             _loading = false;
-            this.RefreshDayOptions();
+            // Without a first successful load there are no day settings to offer.
+            if (this.Sunday != null)
+                this.RefreshDayOptions();
         }
 
         private void RefreshDayOptions()
