@@ -12,7 +12,7 @@ namespace Torritix.Asimov.Transfer
     internal class BITSFileTransferManager : IFileTransferManager
     {
         private const int JOB_UPDATE_INTERVAL = 1000;
-        private const char JOB_NAME_SEPERATOR = '.';
+        private const char JOB_NAME_SEPARATOR = '.';
         private System.Timers.Timer _updateJobTimer;
 
         private string _appID;  // application id for BITS should be unique by application
@@ -73,38 +73,38 @@ namespace Torritix.Asimov.Transfer
 
         #region BITS notification callbacks
 
-        private void BITS_OnInterfaceError(object ender, BitsInterfaceNotificationEventArgs e)
+        private void BITS_OnInterfaceError(object sender, BitsInterfaceNotificationEventArgs e)
         {
             SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
         }
 
-        private void BITS_OnJobAdded(object ender, NotificationEventArgs e)
+        private void BITS_OnJobAdded(object sender, NotificationEventArgs e)
         {
             SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
         }
 
-        private void BITS_OnJobModified(object ender, NotificationEventArgs e)
+        private void BITS_OnJobModified(object sender, NotificationEventArgs e)
         {
             SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
         }
 
-        private void BITS_OnJobRemoved(object ender, NotificationEventArgs e)
+        private void BITS_OnJobRemoved(object sender, NotificationEventArgs e)
         {
             SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
         }
 
-        private void BITS_OnJobTransferred(object ender, NotificationEventArgs e)
+        private void BITS_OnJobTransferred(object sender, NotificationEventArgs e)
         {
             SelectTransferOperationByJob(e.Job)?.UpdateTransferStatus();
         }
 
-        private void BITS_OnJobError(object ender, ErrorNotificationEventArgs e)
+        private void BITS_OnJobError(object sender, ErrorNotificationEventArgs e)
         {
-            var @operator = SelectTransferOperationByJob(e.Job);
-            if (null != @operator)
+            var operation = SelectTransferOperationByJob(e.Job);
+            if (null != operation)
             {
-                @operator.Exception = new TransferException(e.Error.Description, e.Error.ErrorCode);
-                @operator.UpdateTransferStatus();
+                operation.Exception = new TransferException(e.Error.Description, e.Error.ErrorCode);
+                operation.UpdateTransferStatus();
             }
         }
 
@@ -112,12 +112,12 @@ namespace Torritix.Asimov.Transfer
 
         private BITSFileTransferOperation SelectTransferOperationByJob(BitsJob job)
         {
-            IFileTransferOperation opt;
+            IFileTransferOperation operation;
             lock (_fileTransferOperations)
-                opt = _fileTransferOperations.FirstOrDefault(o => o.Guid == job.JobId);
-            if (null != opt)
+                operation = _fileTransferOperations.FirstOrDefault(o => o.Guid == job.JobId);
+            if (null != operation)
             {
-                return opt as BITSFileTransferOperation;
+                return operation as BITSFileTransferOperation;
             }
             return null;
         }
@@ -151,7 +151,7 @@ namespace Torritix.Asimov.Transfer
             int eraseCount = 0;
             foreach (var item in jobs)
             {
-                if (!item.Value.DisplayName.StartsWith(Literals.ASIMOV_LITERAL + JOB_NAME_SEPERATOR))
+                if (!item.Value.DisplayName.StartsWith(Literals.ASIMOV_LITERAL + JOB_NAME_SEPARATOR))
                     continue;   // another program's job
                 try
                 {
@@ -176,7 +176,7 @@ namespace Torritix.Asimov.Transfer
 
         private string MakeBITSJobName(string url)
         {
-            return Literals.ASIMOV_LITERAL + JOB_NAME_SEPERATOR + EncryptionUtils.MD5WithSalt(_appID + url);
+            return Literals.ASIMOV_LITERAL + JOB_NAME_SEPARATOR + EncryptionUtils.MD5WithSalt(_appID + url);
         }
 
         private void UpdateJobTimerCallback(object sender, ElapsedEventArgs e)

@@ -157,13 +157,12 @@ namespace Torritix.Asimov.Transfer
         public BITSFileTransferOperation(BitsJob bitsJob)
         {
             bitsJob.Priority = JobPriority.ForeGround;
-            var listRemoteAndLocalName = bitsJob.EnumFiles();
-            if (listRemoteAndLocalName.Count == NUMBER_OF_FILES_PER_JOB)
+            var files = bitsJob.EnumFiles();
+            if (files.Count == NUMBER_OF_FILES_PER_JOB)
             {
-                var firstElementName = listRemoteAndLocalName[0];
-                var remoteUriStr = firstElementName.RemoteName;
-                _remoteUri = new Uri(remoteUriStr);
-                _localPathName = firstElementName.LocalName;
+                var file = files[0];
+                _remoteUri = new Uri(file.RemoteName);
+                _localPathName = file.LocalName;
                 _guid = bitsJob.JobId;
                 _bitsJob = bitsJob;
             }
@@ -355,13 +354,13 @@ namespace Torritix.Asimov.Transfer
                             AuthenticationScheme.Ntlm, AuthenticationScheme.Negotiate, AuthenticationScheme.Basic };
                 foreach (var scheme in authSchemes)
                 {
-                    var cred_proxy = _proxy.Credentials.GetCredential(RemoteUri, scheme.ToString());
-                    string userName = String.IsNullOrEmpty(cred_proxy.Domain) ? cred_proxy.UserName :
-                        cred_proxy.Domain + "\\" + cred_proxy.UserName;
+                    var proxyCredential = _proxy.Credentials.GetCredential(RemoteUri, scheme.ToString());
+                    string userName = String.IsNullOrEmpty(proxyCredential.Domain) ? proxyCredential.UserName :
+                        proxyCredential.Domain + "\\" + proxyCredential.UserName;
                     cred = new BitsCredentials();
 
                     cred.UserName = userName;
-                    cred.Password = cred_proxy.Password;
+                    cred.Password = proxyCredential.Password;
                     cred.AuthenticationScheme = scheme;
                     cred.AuthenticationTarget = AuthenticationTarget.Proxy;
 

@@ -13,7 +13,7 @@ namespace Torritix.Asimov.Transfer
     [ExcludeFromCodeCoverage]
     internal class FileTransferManager : IFileTransferManager
     {
-        BITSFileTransferManager _bitsManagers;
+        BITSFileTransferManager _bitsManager;
         WebRequestFileTransferManager _webRequestManager;
         public FileTransferManager(string appID)
         {
@@ -21,8 +21,8 @@ namespace Torritix.Asimov.Transfer
             {
                 throw new ArgumentException("Invalid argument.");
             }
-            _bitsManagers = new BITSFileTransferManager(appID);
-            _bitsManagers.Initialize();
+            _bitsManager = new BITSFileTransferManager(appID);
+            _bitsManager.Initialize();
             _webRequestManager = new WebRequestFileTransferManager(appID);
 
         }
@@ -64,22 +64,22 @@ namespace Torritix.Asimov.Transfer
             }
         }
 
-        public Task<IFileTransferOperation> CreateOperationAsync(Uri objRemoteUri, string strLocalPathName, IProgress<IFileTransferOperation> objProgress)
+        public Task<IFileTransferOperation> CreateOperationAsync(Uri remoteUri, string localPathName, IProgress<IFileTransferOperation> progress)
         {
-            string localPathFullName = Path.GetFullPath(strLocalPathName);
-            if (!CheckBeforeOperationCreation(objRemoteUri, localPathFullName))
+            string localPathFullName = Path.GetFullPath(localPathName);
+            if (!CheckBeforeOperationCreation(remoteUri, localPathFullName))
             {
                 throw new ArgumentException("Invalid uri or local path name");
             }
-            switch (ProtocolMapper.GetProtocolType(objRemoteUri))
+            switch (ProtocolMapper.GetProtocolType(remoteUri))
             {
                 case ProtocolMapper.ProtocolType.HTTP:
                 case ProtocolMapper.ProtocolType.HTTPS:
-                    return _bitsManagers.CreateOperationAsync(objRemoteUri, localPathFullName, objProgress);
+                    return _bitsManager.CreateOperationAsync(remoteUri, localPathFullName, progress);
 
                 case ProtocolMapper.ProtocolType.SMB:
                 case ProtocolMapper.ProtocolType.FTP:
-                    return _webRequestManager.CreateOperationAsync(objRemoteUri, localPathFullName, objProgress);
+                    return _webRequestManager.CreateOperationAsync(remoteUri, localPathFullName, progress);
 
                 default:
                     throw new NotImplementedException("Invalid schema");
@@ -89,7 +89,7 @@ namespace Torritix.Asimov.Transfer
         public async Task<IReadOnlyList<ITransferOperation>> GetOperationListAsync()
         {
             var opList = new List<ITransferOperation>();
-            var list = await _bitsManagers.GetOperationListAsync();
+            var list = await _bitsManager.GetOperationListAsync();
             opList.AddRange(list);
             var list1 = await _webRequestManager.GetOperationListAsync();
             opList.AddRange(list1);
@@ -100,7 +100,7 @@ namespace Torritix.Asimov.Transfer
         {
             try
             {
-                _bitsManagers.Dispose();
+                _bitsManager.Dispose();
                 _webRequestManager.Dispose();
             }catch(Exception)
             {

@@ -156,10 +156,10 @@ namespace Torritix.Asimov.Transfer
             var ioException = ex as IOException;
             if (ioException != null)
             {
-                var soketException = ioException.InnerException as SocketException;
-                if (soketException != null)
+                var socketException = ioException.InnerException as SocketException;
+                if (socketException != null)
                 {
-                    if (_socketErrorNoRetryFilter.Contains(soketException.SocketErrorCode))
+                    if (_socketErrorNoRetryFilter.Contains(socketException.SocketErrorCode))
                     {
                         return false;
                     }
