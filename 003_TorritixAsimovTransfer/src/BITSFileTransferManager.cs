@@ -67,8 +67,7 @@ namespace Torritix.Asimov.Transfer
 
         public Task<IReadOnlyList<ITransferOperation>> GetOperationListAsync()
         {
-            var operationList = _fileTransferOperations.AsReadOnly();
-            return Task.FromResult<IReadOnlyList<ITransferOperation>>(operationList);
+            return Task.FromResult<IReadOnlyList<ITransferOperation>>(_fileTransferOperations.AsReadOnly());
         }
 
         #region BITS notification callbacks
@@ -148,7 +147,6 @@ namespace Torritix.Asimov.Transfer
         private void ReloadAndCancelExistingBITSJobs()
         {
             var jobs = _BITS.EnumJobs();
-            int eraseCount = 0;
             foreach (var item in jobs)
             {
                 if (!item.Value.DisplayName.StartsWith(Literals.ASIMOV_LITERAL + JOB_NAME_SEPARATOR))
@@ -162,8 +160,6 @@ namespace Torritix.Asimov.Transfer
                         if (item.Value.DisplayName.Equals(jobName))
                         {
                             bitsOp.Cancel();
-
-                            eraseCount++;
                         }
                     }
                 }

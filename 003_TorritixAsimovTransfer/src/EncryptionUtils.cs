@@ -97,8 +97,7 @@ namespace Torritix.Asimov.Transfer
 
         public static string MD5(string str, string salt)
         {
-            string hashed = MD5(str + salt + MD5(salt));
-            return hashed;
+            return MD5(str + salt + MD5(salt));
         }
 
         public static string MD5WithSalt(string str)

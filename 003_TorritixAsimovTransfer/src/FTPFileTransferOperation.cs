@@ -54,8 +54,7 @@ namespace Torritix.Asimov.Transfer
         {
             if (Proxy == null)
             {
-                var size = await getFileSizeAsync().ConfigureAwait(false);
-                TotalBytesToTransfer = size;
+                TotalBytesToTransfer = await getFileSizeAsync().ConfigureAwait(false);
                 if (TotalBytesToTransfer < 0)
                 {
                     TransferStatus = TransferOperationStatus.Failed;

@@ -40,7 +40,7 @@ namespace Torritix.Asimov.Transfer
                 if (!Directory.Exists(dir) && null != dir)
                     Directory.CreateDirectory(dir);
 
-                var removableOpList = from ITransferOperation operation in GetOperationListAsync().Result
+                var removableOpList = from operation in GetOperationListAsync().Result
                                       where operation is IFileTransferOperation && ((IFileTransferOperation)operation).LocalPathName == localPathName
                                       select operation;
 
@@ -89,10 +89,8 @@ namespace Torritix.Asimov.Transfer
         public async Task<IReadOnlyList<ITransferOperation>> GetOperationListAsync()
         {
             var opList = new List<ITransferOperation>();
-            var list = await _bitsManager.GetOperationListAsync();
-            opList.AddRange(list);
-            var list1 = await _webRequestManager.GetOperationListAsync();
-            opList.AddRange(list1);
+            opList.AddRange(await _bitsManager.GetOperationListAsync());
+            opList.AddRange(await _webRequestManager.GetOperationListAsync());
             return opList;
         }
 

@@ -66,8 +66,7 @@ namespace Torritix.Asimov.Transfer
 
         public Task<IReadOnlyList<ITransferOperation>> GetOperationListAsync()
         {
-            var operationList = _webReqOperations.AsReadOnly();
-            return Task.FromResult<IReadOnlyList<ITransferOperation>>(operationList);
+            return Task.FromResult<IReadOnlyList<ITransferOperation>>(_webReqOperations.AsReadOnly());
         }
 
         public void Dispose()

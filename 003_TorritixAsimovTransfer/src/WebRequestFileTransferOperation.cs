@@ -391,7 +391,7 @@ namespace Torritix.Asimov.Transfer
                     }
 
                     _request = CreateRequest();
-                    Task.Run(new Func<Task>(DownloadAsync));
+                    Task.Run(DownloadAsync);
                 }
             }
         }

@@ -188,7 +188,7 @@ namespace SharpBits.Base
         public void Resume()
         {
             if (State == JobState.Suspended && SetState(JobState.Queued))
-                Task.Run(new Action(Download));
+                Task.Run(Download);
         }
 
         public void Cancel()
