@@ -4,7 +4,6 @@ namespace Torritix.Asimov.Transfer
     using System.Security.Cryptography;
     using System.Text;
     using System;
-    using System.Linq;
     using System.Diagnostics.CodeAnalysis;
     using System.Globalization;
 

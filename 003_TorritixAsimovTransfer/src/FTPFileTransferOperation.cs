@@ -2,8 +2,6 @@ namespace Torritix.Asimov.Transfer
 {
     using System;
     using System.Net;
-    using System.Net.Cache;
-    using System.Security.Authentication;
     using System.Threading.Tasks;
     using System.Diagnostics.CodeAnalysis;
 

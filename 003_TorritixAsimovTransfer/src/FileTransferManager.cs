@@ -4,10 +4,7 @@ namespace Torritix.Asimov.Transfer
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using System.Net.NetworkInformation;
     using System.Threading.Tasks;
-    using SharpBits.Base;
-    using System.Security.Principal;
     using System.Diagnostics.CodeAnalysis;
 
     [ExcludeFromCodeCoverage]

@@ -3,8 +3,6 @@ namespace Torritix.Asimov.Transfer
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
-    using SharpBits.Base;
-    using System.Net.NetworkInformation;
     using System.Diagnostics.CodeAnalysis;
 
     [ExcludeFromCodeCoverage]
