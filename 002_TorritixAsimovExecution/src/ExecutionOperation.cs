@@ -281,8 +281,7 @@ namespace Torritix.Asimov.Execution
                 catch (Exception e)
                 {
                     Debug.Print("EXEC-OP-04: " + e.Message);
-                    InvalidOperationException se = e as InvalidOperationException;
-                    if (se != null)
+                    if (e is InvalidOperationException)
                     {
                         Status = ExecutionStatus.Canceled;
                     }
