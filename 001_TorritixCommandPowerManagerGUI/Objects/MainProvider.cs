@@ -1,9 +1,9 @@
 /*
  * Entry point of the object library: hands out the providers and answers the feature flags. The
  * providers of a feature the device does not support are null. The battery extender provider is
- * shared, because its working flag and mutex serialise every caller. The useInterop flags chose
- * the native channel to the service in the original; there is one channel here, and the second
- * flag of GetBatteryExtenderProvider has no observable meaning either.
+ * shared, because its working flag and mutex serialise every caller. The useInterop flags choose
+ * a native channel to the service; there is one channel here, and the second flag of
+ * GetBatteryExtenderProvider has no observable meaning either.
  */
 using System;
 using System.Linq;

@@ -2,8 +2,8 @@
  * Reads and writes registry values by full path: "HKLM\...", "HKCU\..." or "HKCR\...", the value
  * name after the last backslash, a trailing backslash meaning the key's default value. bool, int
  * and enum values are kept as DWORD, everything else as a string (numbers in the invariant
- * culture). A missing key or value reads as the given default. The useInterop flag chose the
- * native access path in the original service; Microsoft.Win32.Registry serves both here.
+ * culture). A missing key or value reads as the given default. The useInterop flag chooses a
+ * native access path; Microsoft.Win32.Registry serves both here.
  */
 using System;
 using System.Globalization;
