@@ -11,14 +11,14 @@ namespace Torritix.CommandPowerManager.GUI.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var peakShiftSTate = value as PeakShiftState?;
+            var peakShiftState = value as PeakShiftState?;
             string resultText = string.Empty;
 
             try
             {
-                if (peakShiftSTate != null)
+                if (peakShiftState != null)
                 {
-                    switch (peakShiftSTate.Value)
+                    switch (peakShiftState.Value)
                     {
                         case PeakShiftState.FeatureDisabled:
                             resultText = string.Empty;
