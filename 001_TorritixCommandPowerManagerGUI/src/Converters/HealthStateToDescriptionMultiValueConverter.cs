@@ -19,11 +19,11 @@ namespace Torritix.CommandPowerManager.GUI.Converters
                         values[1] != null && values[1] != DependencyProperty.UnsetValue)
                 {
                     var healthState = values[0] as BatteryHealthState?;
-                    var healthType = values[1] as BatteryManufacturerType?;
+                    var manufacturer = values[1] as BatteryManufacturerType?;
 
                     if (healthState != null)
                     {
-                        if (healthType == BatteryManufacturerType.NonTorritixBattery)
+                        if (manufacturer == BatteryManufacturerType.NonTorritixBattery)
                         {
                             resourceReference = "localHealthDescriptionStateUnknown";
                         }

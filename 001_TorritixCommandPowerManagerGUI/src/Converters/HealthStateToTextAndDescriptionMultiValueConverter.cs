@@ -19,12 +19,12 @@ namespace Torritix.CommandPowerManager.GUI.Converters
                 if (values[0] != null && values[0] != DependencyProperty.UnsetValue &&
                         values[1] != null && values[1] != DependencyProperty.UnsetValue)
                 {
-                    var healthType = values[1] as BatteryManufacturerType?;
+                    var manufacturer = values[1] as BatteryManufacturerType?;
                     var healthState = values[0] as BatteryHealthState?;
 
                     if (healthState != null)
                     {
-                        if (healthType == BatteryManufacturerType.NonTorritixBattery)
+                        if (manufacturer == BatteryManufacturerType.NonTorritixBattery)
                         {
                             resourceReference = "localValueNotAvailable";
                         }
