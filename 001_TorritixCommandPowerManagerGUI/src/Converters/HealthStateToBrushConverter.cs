@@ -39,10 +39,10 @@ namespace Torritix.CommandPowerManager.GUI.Converters
 
             try
             {
-                var castResult = (BatteryHealthState)value;
-                if (castResult != BatteryHealthState.NotAvailable && castResult >= this.State)
+                var healthState = (BatteryHealthState)value;
+                if (healthState != BatteryHealthState.NotAvailable && healthState >= this.State)
                 {
-                    switch (castResult)
+                    switch (healthState)
                     {
                         case BatteryHealthState.Excellent:
                             resultBrush = this.ExcellentBrush;

@@ -33,9 +33,9 @@ namespace Torritix.CommandPowerManager.GUI.Converters
             try
             {
                 var convertResult = false;
-                var castResult = (BatteryHealthState)value;
+                var healthState = (BatteryHealthState)value;
 
-                if(castResult != BatteryHealthState.NotAvailable && castResult >= this.State)
+                if(healthState != BatteryHealthState.NotAvailable && healthState >= this.State)
                 {
                     convertResult = true;
                 }
