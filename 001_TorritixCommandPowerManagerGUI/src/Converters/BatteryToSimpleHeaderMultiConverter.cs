@@ -26,20 +26,20 @@ namespace Torritix.CommandPowerManager.GUI.Converters
 					(values[1] != null)&&(values[2]!=null)&&(values[2]!=DependencyProperty.UnsetValue))
 				{
 					var batteryHealth = (BatteryHealthState)values[0];
-					var batteryString = (Int32)values[1];
+					var batteryNumber = (Int32)values[1];
 					var manufacturer = (BatteryManufacturerType)values[2];
 
 					if (manufacturer == BatteryManufacturerType.NonTorritixBattery)
 					{
-						convertedResult = $"{Application.Current.FindResource("localBattery")} {batteryString} - {Application.Current.FindResource("localCurrentNonTorritixBattery")}";
+						convertedResult = $"{Application.Current.FindResource("localBattery")} {batteryNumber} - {Application.Current.FindResource("localCurrentNonTorritixBattery")}";
 					}
 					else if (batteryHealth == BatteryHealthState.NotPresent)
 					{
-						convertedResult = $"{Application.Current.FindResource("localBattery")} {batteryString} - {Application.Current.FindResource("localBatteryNotPresent")}";
+						convertedResult = $"{Application.Current.FindResource("localBattery")} {batteryNumber} - {Application.Current.FindResource("localBatteryNotPresent")}";
 					}
 					else
 					{
-						convertedResult = $"{Application.Current.FindResource("localBattery")} {batteryString}";
+						convertedResult = $"{Application.Current.FindResource("localBattery")} {batteryNumber}";
 					}
 				}
 			}
