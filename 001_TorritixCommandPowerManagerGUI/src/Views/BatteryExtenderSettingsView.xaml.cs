@@ -41,33 +41,33 @@ namespace Torritix.CommandPowerManager.GUI.Views
         // filter keypress
         private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            var u = (System.Windows.Controls.TextBox)sender;
+            var textBox = (System.Windows.Controls.TextBox)sender;
             if (e.Key == Key.Enter || e.Key == Key.Return)
             {
                 // remove white spaces
-                u.Text = Regex.Replace(u.Text, @"\s", string.Empty);
+                textBox.Text = Regex.Replace(textBox.Text, @"\s", string.Empty);
 
                 // move focus
-                u.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                textBox.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
             }
         }
 
         // translate %
         private void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
-            var u = (System.Windows.Controls.TextBox)sender;
-            u.Text = u.Text.Replace("%", string.Empty);
-            u.SelectAll();
+            var textBox = (System.Windows.Controls.TextBox)sender;
+            textBox.Text = textBox.Text.Replace("%", string.Empty);
+            textBox.SelectAll();
             e.Handled = true;
         }
 
         // mouse click to select all
         private void TextBox_Mouse(object sender, MouseButtonEventArgs e)
         {
-            var u = (System.Windows.Controls.TextBox)sender;
+            var textBox = (System.Windows.Controls.TextBox)sender;
             // This runs on mouse up, after the click has placed the caret, so the whole value ends
             // up selected.
-            u.SelectAll();
+            textBox.SelectAll();
         }
 
         private void GridViewColumnHeader_PreviewMouseDown(object sender, MouseButtonEventArgs e)

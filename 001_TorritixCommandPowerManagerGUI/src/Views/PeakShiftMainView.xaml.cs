@@ -48,32 +48,32 @@ namespace Torritix.CommandPowerManager.GUI.Views
         // filter keypress
         private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            var u = (TextBox)sender;
+            var textBox = (TextBox)sender;
             if (e.Key == Key.Enter || e.Key == Key.Return)
             {
                 // remove white spaces
-                u.Text = Regex.Replace(u.Text, @"\s", string.Empty);
+                textBox.Text = Regex.Replace(textBox.Text, @"\s", string.Empty);
 
                 // move focus
-                u.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                textBox.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
             }
         }
 
         // translate %
         private void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
-            var u = (TextBox)sender;
-            u.Text = u.Text.Replace("%", string.Empty);
-            u.SelectAll();
+            var textBox = (TextBox)sender;
+            textBox.Text = textBox.Text.Replace("%", string.Empty);
+            textBox.SelectAll();
             e.Handled = true;
         }
 
         // mouse click to select all
         private void TextBox_Mouse(object sender, MouseButtonEventArgs e)
         {
-            var u = (TextBox)sender;
+            var textBox = (TextBox)sender;
             // Selecting on mouse up overrides the caret placed by the click.
-            u.SelectAll();
+            textBox.SelectAll();
         }
     }
 }
