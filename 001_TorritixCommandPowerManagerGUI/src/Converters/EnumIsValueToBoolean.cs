@@ -41,7 +41,7 @@ namespace Torritix.CommandPowerManager.GUI.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value.Equals(true) ? parameter : Binding.DoNothing; ;
+            return value.Equals(true) ? parameter : Binding.DoNothing;
         }
     }
 }
