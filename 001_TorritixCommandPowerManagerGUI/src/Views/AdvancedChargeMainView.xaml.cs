@@ -3,7 +3,6 @@
  * MainViewModel, which must be initialized before this control is built.
  */
 using Torritix.CommandPowerManager.GUI.ViewModels;
-using Torritix.CommandPowerManager.GUI.Views;
 using System.Windows.Controls;
 
 namespace Torritix.CommandPowerManager.GUI.Views

@@ -4,14 +4,11 @@
  * all, typed text must parse as an integer, and Enter removes whitespace and moves focus to the
  * next control.
  */
-using Torritix.CommandPowerManager.GUI.ViewModels;
 using System;
 using System.Text.RegularExpressions;
-using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Timer = System.Timers.Timer;
 
 namespace Torritix.CommandPowerManager.GUI.Views
 {

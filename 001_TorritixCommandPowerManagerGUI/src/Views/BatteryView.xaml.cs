@@ -2,11 +2,7 @@
  * User control with a waiting grid and an info grid stacked in one cell; the code only loads the
  * XAML and inherits its data context from the parent.
  */
-using System.Windows;
 using System.Windows.Controls;
-
-using Torritix.CommandPowerManager.GUI.ViewModels;
-using System.Windows.Media.Animation;
 
 namespace Torritix.CommandPowerManager.GUI.Views
 {

@@ -2,7 +2,6 @@
  * User control showing combined system batteries as a level graphic above a text section; it only
  * loads its XAML and takes its data context from the parent.
  */
-using Torritix.CommandPowerManager.GUI.ViewModels;
 using System.Windows.Controls;
 
 namespace Torritix.CommandPowerManager.GUI.Views

@@ -2,7 +2,6 @@
  * Hosts the thermal management page and binds it to the shared ThermalManagement view model on
  * MainViewModel as soon as its XAML is loaded.
  */
-using System.Windows;
 using System.Windows.Controls;
 
 namespace Torritix.CommandPowerManager.GUI.Views
