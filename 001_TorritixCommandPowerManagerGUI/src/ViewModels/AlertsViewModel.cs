@@ -1,7 +1,6 @@
 using Torritix.CommandPowerManager.GUI.Controls;
 using Torritix.CommandPowerManager.Objects;
 using Torritix.Clarity.MVVM;
-using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.Linq;

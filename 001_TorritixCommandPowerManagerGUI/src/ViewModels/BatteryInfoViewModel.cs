@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Torritix.CommandPowerManager.GUI.Utility;
-using Torritix.CommandPowerManager.GUI.ViewModels;
 using Torritix.CommandPowerManager.Objects;
 using Microsoft.Win32;
 

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Threading;
 using Torritix.Clarity.Controls;
 using Torritix.Clarity.MVVM;
 using Torritix.CommandPowerManager.GUI.Views;

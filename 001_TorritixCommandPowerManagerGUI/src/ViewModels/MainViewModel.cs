@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
 
 using Torritix.Clarity.MVVM;
 
-using Torritix.CommandPowerManager.GUI.Utility;
-using Torritix.CommandPowerManager.GUI.Views;
 using Torritix.CommandPowerManager.Objects;
 
 namespace Torritix.CommandPowerManager.GUI.ViewModels
