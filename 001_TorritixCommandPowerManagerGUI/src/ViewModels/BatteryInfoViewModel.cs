@@ -97,7 +97,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                 LoadBatteryInformation();
                 
                 KeepBatteryHealthState();
-                ResotreBatteryExpanderStatus();
+                RestoreBatteryExpanderStatus();
                 if (isAppStartup)
                 {
                     SetBatteryExpandersStartupState();
@@ -538,7 +538,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
             }
         }
 
-        private void ResotreBatteryExpanderStatus()
+        private void RestoreBatteryExpanderStatus()
         {
             foreach (var battery in Batteries)
             {
@@ -643,7 +643,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                 if (Environment.TickCount - _ticksLastBatteryEvent > _lastBatteryEventStabilizeTime)
                 {
                     LoadBatteryInformation();
-                    ResotreBatteryExpanderStatus();
+                    RestoreBatteryExpanderStatus();
                     ExpandChangedBattery();
                     UpdateSystemPowerState();
                     if (!ZeroBatteriesPresent)

@@ -22,7 +22,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
         private bool _isPowerAdapterConnected;
         private bool _isBatteryExpanded;
         private BatteryHealthState _health = BatteryHealthState.Unknown;
-        private BatteryManufacturerType _batteryManufaturerType;
+        private BatteryManufacturerType _batteryManufacturerType;
         private BatteryChargeMode _chargeMode;
         private BatteryChargeMode _workingChargeMode;
         private BatteryChargeModeModifyFlag _batteryChargeModeModifyState;
@@ -229,10 +229,10 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 
         public BatteryManufacturerType ManufacturerType
             {
-            get { return _batteryManufaturerType; }
+            get { return _batteryManufacturerType; }
             set
                 {
-                _batteryManufaturerType = value;
+                _batteryManufacturerType = value;
                 RaisePropertyChanged(() => ManufacturerType);
                 }
             }
