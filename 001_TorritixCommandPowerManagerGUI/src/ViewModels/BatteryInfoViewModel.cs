@@ -542,8 +542,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
         {
             foreach (var battery in Batteries)
             {
-                var expanded = App.ReadSetting<bool>(REGKEY_BATTERY_EXPANDERS + battery.Id, false);
-                battery.IsBatteryExpanded = expanded;
+                battery.IsBatteryExpanded = App.ReadSetting<bool>(REGKEY_BATTERY_EXPANDERS + battery.Id, false);
             }
         }
 
@@ -567,9 +566,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 
             if (Batteries.Count > 0)
             {
-                var value = Batteries.Any(b => b.IsBatteryExpanded);
-
-                if (!value)
+                if (!Batteries.Any(b => b.IsBatteryExpanded))
                 {
                     BatteryViewModel battery = Batteries.Find(o => o.Health != BatteryHealthState.NotAvailable);
                     if (battery != null)
