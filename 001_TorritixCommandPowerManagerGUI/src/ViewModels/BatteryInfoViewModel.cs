@@ -51,8 +51,8 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 
         private object _powerlock = new object();
         private int _intervalPowerStateRefresh = 5 * 1024; //ms
-        private int _intervalBatteryInfoUpdate = 0x100;   //ms
-        private int _lastBatteryEventStabilizeTime = 0x800;  //ms
+        private int _intervalBatteryInfoUpdate = 256;   //ms
+        private int _lastBatteryEventStabilizeTime = 2048;  //ms
 
         private object _batterylock = new object();
         private int _ticksLastBatteryEvent = System.Environment.TickCount;
