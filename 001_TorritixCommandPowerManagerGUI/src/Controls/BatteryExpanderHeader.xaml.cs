@@ -2,7 +2,6 @@
  * Code-behind for a user control whose content is defined entirely in its XAML; the constructor
  * only loads that markup.
  */
-using System.Windows;
 using System.Windows.Controls;
 
 namespace Torritix.CommandPowerManager.GUI.Controls

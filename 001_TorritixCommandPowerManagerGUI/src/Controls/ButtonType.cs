@@ -1,8 +1,3 @@
-using System;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media.Effects;
-
 namespace Torritix.CommandPowerManager.GUI.Controls
 {
     /// <summary>

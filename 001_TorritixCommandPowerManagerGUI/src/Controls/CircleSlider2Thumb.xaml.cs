@@ -13,9 +13,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Threading;
-
-using System.Windows.Markup;
 
 namespace Torritix.CommandPowerManager.GUI.Controls
 {

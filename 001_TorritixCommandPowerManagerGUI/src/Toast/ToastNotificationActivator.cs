@@ -1,7 +1,5 @@
 using System;
-using System.Windows;
 using System.Runtime.InteropServices;
-using Application = System.Windows.Application;
 
 namespace Torritix.CommandPowerManager.GUI.Toast
 {

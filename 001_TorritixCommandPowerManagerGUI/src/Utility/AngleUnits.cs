@@ -1,5 +1,3 @@
-using System.Windows.Media.Media3D;
-
 namespace Torritix.CommandPowerManager.GUI.Utility
 {
     /// <summary>
