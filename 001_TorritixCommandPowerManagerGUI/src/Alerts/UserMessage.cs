@@ -494,14 +494,14 @@ namespace Torritix.CommandPowerManager.GUI.Alerts
       if (type != AlertType.Default)
       {
         var msgCause = ProcessBatteryCause(category, type);
-        var url = ProcessBatterytypeUrl(type);
+        var url = ProcessBatteryTypeUrl(type);
         return GetAlertContent(msgCause, type, 0, url);
       }
 
       return null;
     }
 
-    string ProcessBatterytypeUrl(AlertType type)
+    string ProcessBatteryTypeUrl(AlertType type)
     {
       string url = null;
       if (type == AlertType.UnknownBattery)
@@ -1093,7 +1093,7 @@ namespace Torritix.CommandPowerManager.GUI.Alerts
 
     AlertsContent ProcessWirelessChargingMessage(ushort[] data)
     {
-      var type = ProcessWirlessChargingAlertType(data);
+      var type = ProcessWirelessChargingAlertType(data);
       if (type != AlertType.Default)
       {
         var msgCause = ProcessWirelessChargingCause(type);
@@ -1103,7 +1103,7 @@ namespace Torritix.CommandPowerManager.GUI.Alerts
       return null;
     }
 
-    AlertType ProcessWirlessChargingAlertType(ushort[] data)
+    AlertType ProcessWirelessChargingAlertType(ushort[] data)
     {
       var cause = (WirelessChargingCause)data[WirelessChargingUserMessageDataLayout.Cause];
       if (cause.HasFlag(WirelessChargingCause.WirelessChargingThermalIssue))
@@ -1136,7 +1136,7 @@ namespace Torritix.CommandPowerManager.GUI.Alerts
 
     void SetUserSettingWirelessChargingMessage(ushort[] data)
     {
-      var type = ProcessWirlessChargingAlertType(data);
+      var type = ProcessWirelessChargingAlertType(data);
       if (type != AlertType.Default)
       {
         SetAlertSetting(type);

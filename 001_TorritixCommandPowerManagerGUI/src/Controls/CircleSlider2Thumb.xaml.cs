@@ -4,7 +4,7 @@
  * Each thumb's DragStarted handler stores the dial center, the starting mouse vector and that
  * thumb's angle in fields the two thumbs share. Its DragDelta handler then sets the rotation to
  * that base plus the signed angle swept since the start. A rotation change, the Loaded event and
- * becoming visible all lead to RedrawHiglight, which rebuilds the highlight's clip from the
+ * becoming visible all lead to RedrawHighlight, which rebuilds the highlight's clip from the
  * thumbs' current on-screen positions.
  */
 using System;
@@ -83,12 +83,12 @@ namespace Torritix.CommandPowerManager.GUI.Controls
 
         private void CircleSlider2Thumb_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // UpdateLayout runs first so the positions TranslatePoint reads in RedrawHiglight come
+            // UpdateLayout runs first so the positions TranslatePoint reads in RedrawHighlight come
             // from the newly visible layout.
             if ((bool)e.NewValue)
             {
                 UpdateLayout();
-                RedrawHiglight();
+                RedrawHighlight();
             }
         }
 
@@ -96,7 +96,7 @@ namespace Torritix.CommandPowerManager.GUI.Controls
         {
             // Draws the first highlight once the control is loaded and its thumbs have been
             // placed.
-            RedrawHiglight();
+            RedrawHighlight();
         }
         #region properties
         public Brush TrackBrush
@@ -148,7 +148,7 @@ namespace Torritix.CommandPowerManager.GUI.Controls
                 // The redraw is queued on the dispatcher at DataBind priority instead of running
                 // inside the property callback, so it happens after the change has finished
                 // applying. Each change queues its own redraw.
-                codeBehind.Dispatcher.BeginInvoke((Action)(() => { codeBehind.RedrawHiglight(); }), System.Windows.Threading.DispatcherPriority.DataBind);
+                codeBehind.Dispatcher.BeginInvoke((Action)(() => { codeBehind.RedrawHighlight(); }), System.Windows.Threading.DispatcherPriority.DataBind);
             }
         }
 
@@ -158,7 +158,7 @@ namespace Torritix.CommandPowerManager.GUI.Controls
         /// a radius-100 arc to thumb 2. Used as a Clip, the figure closes itself back to the start,
         /// so only the part of highlight between the two thumbs stays visible.
         /// </summary>
-        private void RedrawHiglight()
+        private void RedrawHighlight()
         {
             // calculate the position of the thumb centers in the canvas coordinate space
             Point pos1 = thumb1.TranslatePoint(new Point(16, 0), root);
