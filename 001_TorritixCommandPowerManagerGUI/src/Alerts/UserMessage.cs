@@ -294,13 +294,13 @@ namespace Torritix.CommandPowerManager.GUI.Alerts
       if (string.IsNullOrEmpty(message))
         return null;
 
-      bool canceled = types.Any(alert => !_provider.IsAlertReadOnly(alert));
+      bool cancelable = types.Any(alert => !_provider.IsAlertReadOnly(alert));
       bool hasOkay = types.Any(alert => IsOKButton(alert));
       var time = RegistryEx.ReadValue<int>(RegistryPath.Alerts.Timeout);
       if (time == 0)
         time = duration > 0 ? duration : DEFAULT_ALERTS_EXPIRATION;
       
-      return new AlertsContent(canceled ? FindStringResource("localHeaderTitle") : FindStringResource("localBrand"), message, url, hasOkay, canceled, time);
+      return new AlertsContent(cancelable ? FindStringResource("localHeaderTitle") : FindStringResource("localBrand"), message, url, hasOkay, cancelable, time);
     }
 
     /// <summary>
