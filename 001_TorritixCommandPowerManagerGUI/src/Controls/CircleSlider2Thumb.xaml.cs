@@ -21,7 +21,7 @@ namespace Torritix.CommandPowerManager.GUI.Controls
     /// </summary>
     public partial class CircleSlider2Thumb : UserControl
     {
-        #region nProperties
+        #region Dependency properties
 
         // Using a DependencyProperty as the backing store for TrackBrush.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty TrackBrushProperty = DependencyProperty.Register("TrackBrush", typeof(Brush), typeof(CircleSlider2Thumb), new FrameworkPropertyMetadata((Brush)new SolidColorBrush(Color.FromRgb(0, 0, 0)), FrameworkPropertyMetadataOptions.AffectsRender));
@@ -51,7 +51,7 @@ namespace Torritix.CommandPowerManager.GUI.Controls
         public static readonly DependencyProperty Thumb2RotationProperty = DependencyProperty.Register("Thumb2Rotation", typeof(double), typeof(CircleSlider2Thumb), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(OnThumbChanged)));
 
         #endregion
-        #region nFields
+        #region Fields
         /// <summary>
         /// The dragged thumb's rotation at drag start. Each DragDelta adds to this fixed base
         /// rather than to the last value, so whole-degree rounding never accumulates across mouse
