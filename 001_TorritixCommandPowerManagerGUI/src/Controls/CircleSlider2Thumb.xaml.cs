@@ -31,10 +31,10 @@ namespace Torritix.CommandPowerManager.GUI.Controls
 
 
         // Using a DependencyProperty as the backing store for Thumb1Image.  This enables animation, styling, binding, etc...
-        public static readonly DependencyProperty Thumb1GeometryProperty = DependencyProperty.Register("Thumb1Image", typeof(Geometry), typeof(CircleSlider2Thumb), new FrameworkPropertyMetadata((Geometry)null, FrameworkPropertyMetadataOptions.AffectsRender));
+        public static readonly DependencyProperty Thumb1ImageProperty = DependencyProperty.Register("Thumb1Image", typeof(Geometry), typeof(CircleSlider2Thumb), new FrameworkPropertyMetadata((Geometry)null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         // Using a DependencyProperty as the backing store for Thumb2Image.  This enables animation, styling, binding, etc...
-        public static readonly DependencyProperty Thumb2GeometryProperty = DependencyProperty.Register("Thumb2Image", typeof(Geometry), typeof(CircleSlider2Thumb), new FrameworkPropertyMetadata((Geometry)null, FrameworkPropertyMetadataOptions.AffectsRender));
+        public static readonly DependencyProperty Thumb2ImageProperty = DependencyProperty.Register("Thumb2Image", typeof(Geometry), typeof(CircleSlider2Thumb), new FrameworkPropertyMetadata((Geometry)null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         // Using a DependencyProperty as the backing store for Thumb1ToolTip.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty Thumb1ToolTipProperty = DependencyProperty.Register("Thumb1ToolTip", typeof(string), typeof(CircleSlider2Thumb), new FrameworkPropertyMetadata(""));
@@ -111,13 +111,13 @@ namespace Torritix.CommandPowerManager.GUI.Controls
         }
         public Geometry Thumb1Image
         {
-            get { return (Geometry)GetValue(Thumb1GeometryProperty); }
-            set { SetValue(Thumb1GeometryProperty, value); }
+            get { return (Geometry)GetValue(Thumb1ImageProperty); }
+            set { SetValue(Thumb1ImageProperty, value); }
         }
         public Geometry Thumb2Image
         {
-            get { return (Geometry)GetValue(Thumb2GeometryProperty); }
-            set { SetValue(Thumb2GeometryProperty, value); }
+            get { return (Geometry)GetValue(Thumb2ImageProperty); }
+            set { SetValue(Thumb2ImageProperty, value); }
         }
         public string Thumb1ToolTip
         {
