@@ -29,7 +29,7 @@ namespace Torritix.CommandPowerManager.GUI.Toast
                 NameValueCollection query = HttpUtility.ParseQueryString(arguments);
                 var alertapply = query.GetValues("apply");
                 if (alertapply != null && alertapply.Length == 1 &&
-                    userInput[("displayAgain")] == "2")
+                    userInput["displayAgain"] == "2")
                 {
                     var alertinfo = alertapply.First();
                     UserMessage alertUserMessage = new UserMessage(System.Windows.Application.Current);
@@ -117,7 +117,7 @@ namespace Torritix.CommandPowerManager.GUI.Toast
                 {
                     var infoTextNode = objToastXml.CreateElement("text");
                     infoTextNode.SetAttribute("placement", "attribution");
-                    infoTextNode.InnerText = (string)App.LoadResource<string>("localClickForMoreInfo");
+                    infoTextNode.InnerText = App.LoadResource<string>("localClickForMoreInfo");
                     objToastXml.SelectSingleNode("/toast/visual/binding/group/subgroup").AppendChild(infoTextNode);
                 }
 
@@ -130,12 +130,12 @@ namespace Torritix.CommandPowerManager.GUI.Toast
 
                     var selectionDisplayMessageNode = objToastXml.CreateElement("selection");
                     selectionDisplayMessageNode.SetAttribute("id", "1");
-                    selectionDisplayMessageNode.SetAttribute("content", (string)App.LoadResource<string>("localContinueToDisplayMessage"));
+                    selectionDisplayMessageNode.SetAttribute("content", App.LoadResource<string>("localContinueToDisplayMessage"));
                     inputNode.AppendChild(selectionDisplayMessageNode);
 
                     var selectionNotDisplayMessageNode = objToastXml.CreateElement("selection");
                     selectionNotDisplayMessageNode.SetAttribute("id", "2");
-                    selectionNotDisplayMessageNode.SetAttribute("content", (string)App.LoadResource<string>("localDoNotDisplayMessageAgain"));
+                    selectionNotDisplayMessageNode.SetAttribute("content", App.LoadResource<string>("localDoNotDisplayMessageAgain"));
                     inputNode.AppendChild(selectionNotDisplayMessageNode);
 
                     var actionNode = objToastXml.SelectSingleNode("/toast/actions");
@@ -148,7 +148,7 @@ namespace Torritix.CommandPowerManager.GUI.Toast
                         (toastActionNode as XmlElement).RemoveAttribute("activationType");
                         (toastActionNode as XmlElement).SetAttribute("arguments", "apply=" + alertinfo);
                         (toastActionNode as XmlElement).SetAttribute("hint-inputId", "displayAgain");
-                        (toastActionNode as XmlElement).SetAttribute("content", (string)App.LoadResource<string>("localOK"));
+                        (toastActionNode as XmlElement).SetAttribute("content", App.LoadResource<string>("localOK"));
                     }
                 }
                 if (!alert.EnableOKButton)
