@@ -94,7 +94,7 @@ namespace Torritix.CommandPowerManager.GUI.Toast
 
 		private static XmlDocument LoadToastXML(string alertinfo, AlertsContent alert)
         {
-            var objToastXml = new XmlDocument();
+            var toastXml = new XmlDocument();
             if (!String.IsNullOrWhiteSpace(alertinfo) && alert != null)
             {
                 string xmlcontents;
@@ -104,45 +104,45 @@ namespace Torritix.CommandPowerManager.GUI.Toast
                     xmlcontents = reader.ReadToEnd();
                 }
 
-                objToastXml.LoadXml(ApplyFormat(xmlcontents, alert.Title, alert.Message, alertinfo));
+                toastXml.LoadXml(ApplyFormat(xmlcontents, alert.Title, alert.Message, alertinfo));
             }
-            return objToastXml;
+            return toastXml;
         }
 
-        private static void LoadControlsToastXML(ref XmlDocument objToastXml, String alertinfo, AlertsContent alert)
+        private static void LoadControlsToastXML(ref XmlDocument toastXml, String alertinfo, AlertsContent alert)
         {
             try
             {
                 if (alert.HasMoreInfo)
                 {
-                    var infoTextNode = objToastXml.CreateElement("text");
+                    var infoTextNode = toastXml.CreateElement("text");
                     infoTextNode.SetAttribute("placement", "attribution");
                     infoTextNode.InnerText = App.LoadResource<string>("localClickForMoreInfo");
-                    objToastXml.SelectSingleNode("/toast/visual/binding/group/subgroup").AppendChild(infoTextNode);
+                    toastXml.SelectSingleNode("/toast/visual/binding/group/subgroup").AppendChild(infoTextNode);
                 }
 
                 if (alert.SupportHideMessage)
                 {
-                    var inputNode = objToastXml.CreateElement("input");
+                    var inputNode = toastXml.CreateElement("input");
                     inputNode.SetAttribute("id", "displayAgain");
                     inputNode.SetAttribute("type", "selection");
                     inputNode.SetAttribute("defaultInput", "1");
 
-                    var selectionDisplayMessageNode = objToastXml.CreateElement("selection");
+                    var selectionDisplayMessageNode = toastXml.CreateElement("selection");
                     selectionDisplayMessageNode.SetAttribute("id", "1");
                     selectionDisplayMessageNode.SetAttribute("content", App.LoadResource<string>("localContinueToDisplayMessage"));
                     inputNode.AppendChild(selectionDisplayMessageNode);
 
-                    var selectionNotDisplayMessageNode = objToastXml.CreateElement("selection");
+                    var selectionNotDisplayMessageNode = toastXml.CreateElement("selection");
                     selectionNotDisplayMessageNode.SetAttribute("id", "2");
                     selectionNotDisplayMessageNode.SetAttribute("content", App.LoadResource<string>("localDoNotDisplayMessageAgain"));
                     inputNode.AppendChild(selectionNotDisplayMessageNode);
 
-                    var actionNode = objToastXml.SelectSingleNode("/toast/actions");
+                    var actionNode = toastXml.SelectSingleNode("/toast/actions");
                     actionNode.InsertBefore(inputNode, actionNode.FirstChild);
 
                     //	Modified toast action button
-                    var toastActionNode = objToastXml.SelectSingleNode("/toast/actions/action");
+                    var toastActionNode = toastXml.SelectSingleNode("/toast/actions/action");
                     if (toastActionNode != null && toastActionNode is XmlElement)
                     {
                         (toastActionNode as XmlElement).RemoveAttribute("activationType");
@@ -153,7 +153,7 @@ namespace Torritix.CommandPowerManager.GUI.Toast
                 }
                 if (!alert.EnableOKButton)
                 {
-                    IXmlNode toastActionNode = objToastXml.SelectSingleNode("/toast/actions/action");
+                    IXmlNode toastActionNode = toastXml.SelectSingleNode("/toast/actions/action");
                     toastActionNode.ParentNode.RemoveChild(toastActionNode);
                 }
             }
@@ -184,10 +184,10 @@ namespace Torritix.CommandPowerManager.GUI.Toast
             }
         }
 
-        private static string ToastFormat(string strFormat, Dictionary<string, object> objArgsDict)
+        private static string ToastFormat(string format, Dictionary<string, object> args)
         {
             var argRegex = new Regex(@"\$\{(?<ArgName>\w+?)\}", RegexOptions.Compiled);
-            return argRegex.Replace(strFormat, match => System.Security.SecurityElement.Escape(objArgsDict?[match.Groups["ArgName"].Value]?.ToString()) ?? "null");
+            return argRegex.Replace(format, match => System.Security.SecurityElement.Escape(args?[match.Groups["ArgName"].Value]?.ToString()) ?? "null");
         }
     }
 }
