@@ -167,7 +167,7 @@ namespace Torritix.CommandPowerManager.GUI.Toast
         {
             try
             {
-                content = ToastFormat(templateContents, new Dictionary<string, object>
+                return ToastFormat(templateContents, new Dictionary<string, object>
                 {
                     {"localAlertinfo", alertinfo},
                     {"localManufacturer", title},
@@ -175,7 +175,6 @@ namespace Torritix.CommandPowerManager.GUI.Toast
                     {"localContent", content}
 
                 });
-                return content;
             }
             catch (Exception ex)
             {
