@@ -153,7 +153,7 @@ namespace Torritix.CommandPowerManager.GUI
         }
 
         [DllImport("user32.dll")]
-        private static extern int ShowWindow(IntPtr hWnd, uint Msg);
+        private static extern int ShowWindow(IntPtr hWnd, uint nCmdShow);
         #endregion
 
         #region Static properties
