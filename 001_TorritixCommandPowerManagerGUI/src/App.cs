@@ -265,7 +265,7 @@ namespace Torritix.CommandPowerManager.GUI
             ToastNotificationDesktopManager.Register<AlertsToastActivator>("TorritixCommandPowerManagerGUI.AlnoBex");
 
             // Returns without single-instance startup and without shutting down.
-            if (e.Args.Contains("-ToastActivated"))
+            if (e.Args.Contains(ToastNotificationDesktopManager.TOAST_ACTIVATED_LAUNCH_ARG))
             {
                 return;
             }
