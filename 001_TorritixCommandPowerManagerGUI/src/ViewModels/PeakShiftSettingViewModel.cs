@@ -173,7 +173,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                 RaisePropertyChanged(() => OnPowerChargeTime);
 
                 var equalTime = OnBatteryTime.CompareTo(now);
-                if (equalTime == 0)
+                if (equalTime == Time.Equal)
                 {
                     DateTime when = DateTime.Today;
                     when = when.AddHours(now.Hour);
@@ -184,7 +184,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                 if (IsPowerNoChargeEnabled)
                 {
                     equalTime = OnPowerNoChargeTime.CompareTo(now);
-                    if (equalTime == 0)
+                    if (equalTime == Time.Equal)
                     {
                         DateTime when = DateTime.Today;
                         when = when.AddHours(now.Hour);
