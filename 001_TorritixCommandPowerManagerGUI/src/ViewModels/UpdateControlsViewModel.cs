@@ -106,7 +106,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
             Task.Run(() =>
                         {
                             // Trigger downloading progress event
-                            var lastActivieTime = DateTime.Now;
+                            var lastActiveTime = DateTime.Now;
                             long lastProgress = 0;
                             // If the resource is missing or is not a valid URI, this throws inside
                             // the task, which faults it and ends in DownloadFailed.
@@ -124,9 +124,9 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                                                                                    if (progress != lastProgress)
                                                                                    {
                                                                                        lastProgress = progress;
-                                                                                       lastActivieTime = DateTime.Now;
+                                                                                       lastActiveTime = DateTime.Now;
                                                                                    }
-                                                                                   if ((DateTime.Now - lastActivieTime) >
+                                                                                   if ((DateTime.Now - lastActiveTime) >
                                                                                        TimeSpan.FromSeconds(JobTimeout))
                                                                                        RaiseStatusChange(
                                                                                            ServiceUpdaterStatus.
