@@ -374,7 +374,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 				if (!AcquireIsWorkingFlagAndMutex(BATTERY_EXTENDER_INFO_REFRESH_INTERVAL_MUTEX_WAIT))
 					return;
 				LoadBatteryExtenderInformation();
-				ReleaseMutexAndFreeIsWorkingFlagAndMutex();
+				ReleaseMutexAndFreeIsWorkingFlag();
 			}
 		}
 
@@ -443,7 +443,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 			return result;
 		}
 
-		private void ReleaseMutexAndFreeIsWorkingFlagAndMutex()
+		private void ReleaseMutexAndFreeIsWorkingFlag()
 		{
 			_provider.ReleaseBatteryExtenderMutex();
 			_provider.FreeIsWorkingFlag();
@@ -464,7 +464,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 				owner.ShadeDown();
 				batteryExtenderSettingsWindow.ShowDialog(owner);
 			} catch {
-				ReleaseMutexAndFreeIsWorkingFlagAndMutex();
+				ReleaseMutexAndFreeIsWorkingFlag();
 			}
 		}
 
@@ -511,7 +511,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 			}
 			finally {
 				LoadBatteryExtenderInformation();
-				ReleaseMutexAndFreeIsWorkingFlagAndMutex();
+				ReleaseMutexAndFreeIsWorkingFlag();
 			}
 			if (dialog != null) {
 				dialog.DialogResult = true;
@@ -550,7 +550,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 				/* Ignore the exception */
 			}
 			finally {
-				ReleaseMutexAndFreeIsWorkingFlagAndMutex();
+				ReleaseMutexAndFreeIsWorkingFlag();
 			}
 			if (dialog != null) {
 				dialog.DialogResult = false;
