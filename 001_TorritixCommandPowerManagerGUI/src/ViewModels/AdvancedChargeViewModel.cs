@@ -501,7 +501,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
                 DayOptions.Add(Sunday);
             if (DayOptions.Count > 0)
                 SelectedDay = DayOptions[0];
-            IsMultiSaveEnabled = (DayOptions.Count > 1) ? true : false;
+            IsMultiSaveEnabled = (DayOptions.Count > 1);
         }
 
 
