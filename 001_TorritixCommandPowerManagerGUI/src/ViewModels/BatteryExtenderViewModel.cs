@@ -9,7 +9,6 @@ using Torritix.Clarity.MVVM;
 using Torritix.CommandPowerManager.GUI.Views;
 using Torritix.CommandPowerManager.Objects;
 using Torritix.CommandPowerManager.GUI.Utility;
-using Torritix.CommandPowerManager.GUI.ViewModels;
 
 namespace Torritix.CommandPowerManager.GUI.ViewModels
 {

@@ -1,5 +1,4 @@
 using Torritix.CommandPowerManager.Objects;
-using Window = System.Windows.Window;
 
 namespace Torritix.CommandPowerManager.GUI.ViewModels
 {
