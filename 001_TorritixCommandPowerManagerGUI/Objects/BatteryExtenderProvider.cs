@@ -87,7 +87,7 @@ namespace Torritix.CommandPowerManager.Objects
             Interlocked.Exchange(ref _working, 0);
         }
 
-        public BatteryExtenderStatusCode AquireBatteryExtenderMutex(int timeoutMs)
+        public BatteryExtenderStatusCode AcquireBatteryExtenderMutex(int timeoutMs)
         {
             return _mutex.Wait(timeoutMs) ? BatteryExtenderStatusCode.Success : BatteryExtenderStatusCode.MutexTimeout;
         }

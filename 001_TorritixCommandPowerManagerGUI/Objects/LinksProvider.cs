@@ -25,7 +25,7 @@ namespace Torritix.CommandPowerManager.Objects
         }
 
         /// <summary>The feedback page for the product of the given title, in the given language.</summary>
-        public string GetFeebackWebUrl(string title, int languageId)
+        public string GetFeedbackWebUrl(string title, int languageId)
         {
             string url = FeedbackUrl;
             return string.Format("{0}{1}title={2}&lang={3}", url, url.Contains("?") ? "&" : "?", Uri.EscapeDataString(title), languageId);

@@ -67,12 +67,12 @@ namespace Torritix.CommandPowerManager.GUI
 
         private void Install_Click(object sender, RoutedEventArgs e)
         {
-            ((UpdateControlsViewModel)update.DataContext).DownloaAndInstalldUpdate();
+            ((UpdateControlsViewModel)update.DataContext).DownloadAndInstallUpdate();
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-            ((UpdateControlsViewModel)update.DataContext).CandelDownload();
+            ((UpdateControlsViewModel)update.DataContext).CancelDownload();
         }
     }
 }

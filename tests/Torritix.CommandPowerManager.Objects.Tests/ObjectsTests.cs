@@ -179,8 +179,8 @@ namespace Torritix.CommandPowerManager.Objects.Tests
             Assert.Equal(BatteryExtenderStatusCode.NotSupported, extender.DisableWwanSetting.SetBatteryExtenderSetting(true, true));
 
             Assert.True(extender.AcquireWorkingFlag() && !extender.AcquireWorkingFlag());
-            Assert.Equal(BatteryExtenderStatusCode.Success, extender.AquireBatteryExtenderMutex(0));
-            Assert.Equal(BatteryExtenderStatusCode.MutexTimeout, extender.AquireBatteryExtenderMutex(0));
+            Assert.Equal(BatteryExtenderStatusCode.Success, extender.AcquireBatteryExtenderMutex(0));
+            Assert.Equal(BatteryExtenderStatusCode.MutexTimeout, extender.AcquireBatteryExtenderMutex(0));
             extender.ReleaseBatteryExtenderMutex();
             extender.FreeIsWorkingFlag();
         }
@@ -238,7 +238,7 @@ namespace Torritix.CommandPowerManager.Objects.Tests
         {
             var links = MainProvider.GetLinksProvider();
             Assert.True(links.IsProductFeedbackLinkVisible);
-            Assert.Equal("http://127.0.0.1/feedback?title=Command%20Power%20Manager&lang=1033", links.GetFeebackWebUrl("Command Power Manager", 1033));
+            Assert.Equal("http://127.0.0.1/feedback?title=Command%20Power%20Manager&lang=1033", links.GetFeedbackWebUrl("Command Power Manager", 1033));
         }
 
         [Fact]

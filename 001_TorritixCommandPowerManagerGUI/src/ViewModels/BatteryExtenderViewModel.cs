@@ -421,7 +421,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
 			try {
 				if (_provider.AcquireWorkingFlag()) {
 					acquiringIsWorkingFlagSucceeded = true;
-					if (_provider.AquireBatteryExtenderMutex(mutexWaitTimeout) == BatteryExtenderStatusCode.Success) {
+					if (_provider.AcquireBatteryExtenderMutex(mutexWaitTimeout) == BatteryExtenderStatusCode.Success) {
 						acquiringMutexSucceeded = true;
 						result = true;
 					} else {

@@ -516,7 +516,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
             {
                 try
                 {
-                    _feedbackWebUrl = _linksProvider.GetFeebackWebUrl(
+                    _feedbackWebUrl = _linksProvider.GetFeedbackWebUrl(
                         App.LoadResource<string>("localHeaderTitle"),
                         App.LoadResource<int>("localFeedbackLanguageId")
                     );

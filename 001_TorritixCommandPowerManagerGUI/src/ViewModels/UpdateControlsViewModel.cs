@@ -1,10 +1,10 @@
 /*
  * Keeps the UI's view of the background service update. On creation it checks the installed
- * service version and sets SystemReady or InstallRequired. DownloaAndInstalldUpdate downloads the
+ * service version and sets SystemReady or InstallRequired. DownloadAndInstallUpdate downloads the
  * package on a thread-pool task and then starts the installer. Every state change goes through
  * RaiseStatusChange, which sets UpdaterState, IsDownloading, IsDownloadHanging and
- * DownloadProgress, raises their change notifications and then fires StatusChanged. CandelDownload
- * cancels through the token source made by the last DownloaAndInstalldUpdate call, so it only has
+ * DownloadProgress, raises their change notifications and then fires StatusChanged. CancelDownload
+ * cancels through the token source made by the last DownloadAndInstallUpdate call, so it only has
  * effect after a download has started.
  */
 using System;
@@ -35,7 +35,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
         /// </summary>
         private const uint JobTimeout = 10;
         /// <summary>
-        /// Replaced on each DownloaAndInstalldUpdate call and null until the first one.
+        /// Replaced on each DownloadAndInstallUpdate call and null until the first one.
         /// </summary>
         private CancellationTokenSource _cancellation;
 
@@ -97,7 +97,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
         /// </summary>
         public Exception DownloadException { get; private set; }
 
-        public void DownloaAndInstalldUpdate()
+        public void DownloadAndInstallUpdate()
         {
             // Each run gets a new source, so a cancel from an earlier run does not carry over.
             _cancellation = new CancellationTokenSource();
@@ -178,7 +178,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
         /// A call before any download finds _cancellation null. That exception, like any from
         /// Cancel, is logged and not rethrown.
         /// </summary>
-        public void CandelDownload()
+        public void CancelDownload()
         {
             try
             {
@@ -186,7 +186,7 @@ namespace Torritix.CommandPowerManager.GUI.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.TryWriteLogText("CandelDownload", ex);
+                Logger.TryWriteLogText("CancelDownload", ex);
             }
         }
 
