@@ -40,7 +40,7 @@ namespace Torritix.CommandPowerManager.GUI.Toast
 		private static bool IsRunningAsUWP
 		{
             get {
-				if (new Version(Environment.OSVersion.Version.Major, Environment.OSVersion.Version.Minor).CompareTo(VerWin7) <= 0) return false;
+				if (VerCurrentSystem.CompareTo(VerWin7) <= 0) return false;
 
                int length = 0;
 			    StringBuilder sb = new StringBuilder(0);
